@@ -1,0 +1,12 @@
+using Prism.Events;
+
+namespace Lorrorix.Events
+{
+    /// <summary>
+    /// Payload-free signal to scroll a view to its top.
+    /// </summary>
+    public class ScrollToTopEvent : PubSubEvent
+    {
+
+    }
+}

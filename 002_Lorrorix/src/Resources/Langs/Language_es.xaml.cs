@@ -1,0 +1,14 @@
+using Xamarin.Forms.Xaml;
+
+namespace Lorrorix.Resources.Langs
+{
+    [XamlFilePath("Langs\\Language_es.xaml")]
+    public partial class Language_es : global::Xamarin.Forms.ResourceDictionary
+    {
+    	public Language_es()
+    	{
+    		// Loads the keyed strings from the XAML; skipping it leaves this dictionary empty.
+    		this.InitializeComponent();
+    	}
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms.Xaml;
+
+namespace Lorrorix.Resources.Langs
+{
+    [XamlFilePath("Langs\\Language_fr.xaml")]
+    public partial class Language_fr : global::Xamarin.Forms.ResourceDictionary
+    {
+        public Language_fr()
+        {
+            // Fills this dictionary from Language_fr.xaml; without it every key lookup finds
+            // nothing.
+            InitializeComponent();
+        }
+    }
+}
