@@ -6,11 +6,9 @@ using RennoTra.Core;
 using Lorrorix.Events;
 using Lorrorix.Models;
 using Lorrorix.Resources.Langs;
-using Lorrorix.Services.Interface;
-using Lorrorix.Services.Realize;
+using Lorrorix.Services;
 using Lorrorix.ViewModels;
 using Lorrorix.Views;
-using Lorrorix.Views.Movies;
 using Newtonsoft.Json;
 using Plugin.FirebaseCrashlytics;
 using Prism;
@@ -465,10 +463,12 @@ namespace Lorrorix
             await OnConnectivityChanged(sender, e);
         }
 
-        protected override void OnInitialized()
+        protected override async void OnInitialized()
         {
             try
             {
+                await InitiateApp(Container.Resolve<ISecureBlobCache>());
+
                 Core.Initialize();
 
                 Vlc = new LibVLC("--preferred-resolution=-1");
@@ -480,52 +480,23 @@ namespace Lorrorix
             }
         }
 
-        protected override async void RegisterTypes(IContainerRegistry registry)
+        protected override void RegisterTypes(IContainerRegistry registry)
         {
-            var url_service = new AppUrlService("http://movie-catalog.example");
-            await url_service.ExecutePing();
+            registry.RegisterInstance<ISecureBlobCache>(BlobCache.Secure);
+            registry.RegisterInstance(new HttpClient());
+            registry.Register<IApipService, ApipService>();
+            registry.Register<ISwipeMService, SwipeMService>();
+            registry.Register<IOpenSubtitleService, OpenSubtitleService>();
 
-            registry.Register<IAppUrlService, AppUrlService>();
-            registry.Register<IActorService, ActorService>();
-            registry.Register<IMovieService, MovieService>();
-            registry.Register<IPornMakerService, PornMakerService>();
+            registry.RegisterForNavigation<NavigationPage>();
+            registry.RegisterForNavigation<MainPage, MainPageViewModel>();
+            registry.RegisterForNavigation<ActorTitlesPage, ActorTitlesPageViewModel>("ActorDetail");
 
-            if (IsConnected)
-            {
-                registry.Register<ISeriesService, SeriesService>();
-                registry.Register<ISeriesCategoryService, SeriesCategoryService>();
-                registry.Register<IReportService, ReportService>();
-                registry.Register<ICollectionService, CollectionService>();
-                registry.Register<ILiveTvService, LiveTvService>();
-                registry.Register<IReactionService, ReactionService>();
-
-                registry.RegisterForNavigation<LivePage, LiveVM>();
-            }
-
-            registry.RegisterForNavigation<ActorsPage, ActorsVM>();
-            registry.RegisterForNavigation<MainPage, MainVM>();
-            registry.RegisterForNavigation<PornMakerPage, PornMakerVM>();
-
-            registry.RegisterForNavigation<SettingsPage, SettingsVM>();
-            registry.RegisterForNavigation<SplashPage, SplashVM>();
-            registry.RegisterForNavigation<ActorDetail, ActorDetailVM>();
-
-            registry.RegisterForNavigation<VideoFilterPage, VideoFilterVM>();
-            registry.RegisterForNavigation<SeriesDetail, SeriesDetailVM>();
-            registry.RegisterForNavigation<EpisodeListPage, EpisodeListVM>();
-            registry.RegisterForNavigation<SeriesSeasonsPage, SeriesSeasonsVM>();
-            registry.RegisterForNavigation<ChildMainPage, ChildMainVM>();
-            registry.RegisterForNavigation<MovieDetail, MovieDetailVM>();
-            registry.RegisterForNavigation<Player, PlayerVM>();
-            registry.RegisterForNavigation<SearchPage, SearchVM>();
-            registry.RegisterForNavigation<ServersPage, ServersVM>();
-            registry.RegisterForNavigation<CommentsPage, CommentsVM>();
-            registry.RegisterForNavigation<CollectionsPage, CollectionsListVM>();
-            registry.RegisterForNavigation<CollectionDetail, CollectionDetailVM>();
-            registry.RegisterForNavigation<MovieDescription, MovieDescriptionVM>();
-            registry.RegisterForNavigation<ContactPage, ContactVM>();
-
-            registry.RegisterForNavigation<AboutPage, AboutVM>();
+            registry.RegisterForNavigation<TitlesFilterPage, TitlesFilterPageViewModel>();
+            registry.RegisterForNavigation<TitleDetailPage, TitleDetailPageViewModel>();
+            registry.RegisterForNavigation<TitleActorsPage, TitleActorsPageViewModel>();
+            registry.RegisterForNavigation<PlayerPage, PlayerPageViewModel>();
+            registry.RegisterForNavigation<LoginPage, LoginPageViewModel>();
         }
 
         protected virtual async Task OnConnectivityChanged(object sender, ConnectivityChangedEventArgs e)

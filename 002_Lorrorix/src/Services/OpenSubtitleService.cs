@@ -1,4 +1,3 @@
-using RennoTra.Models;
 using MovieCollection.OpenSubtitles;
 using MovieCollection.OpenSubtitles.Models;
 using System;
@@ -7,10 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using System.Web.Services.Description;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Forms;
-using Constants = Lorrorix.Helpers.Constants;
 
 namespace Lorrorix.Services
 {

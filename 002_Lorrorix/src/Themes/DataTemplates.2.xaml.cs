@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace Lorrorix.Themes {
 	public partial class DataTemplates : Xamarin.Forms.ResourceDictionary {
-		private sealed partial class fa {
+		private sealed partial class fa : fb {
 			/// <summary>
 			/// Builds the loading placeholder card: a rounded panel holding one large image block
 			/// and a footer with two text lines beside a square button block.
@@ -80,7 +80,7 @@ namespace Lorrorix.Themes {
 			}
 		}
 
-		private sealed partial class fb {
+		private partial class fb {
 			internal object[] parentValues;
 			internal DataTemplates root;
 

@@ -6,15 +6,9 @@ using Xamarin.Forms.Xaml;
 
 namespace Lorrorix.Themes
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PlayerStyles : ResourceDictionary
     {
-        public PlayerStyles()
-        {
-            InitializeComponent();
-        }
-
-        private void InitializeComponent()
+        private void InitializeStyles()
         {
             Add("BufferingProgressToBoolConverter", new BufferingProgressToBoolConverter());
             Add("ObjectToBoolConverter", new ObjectToBoolConverter());
@@ -56,7 +50,7 @@ namespace Lorrorix.Themes
             trackViewCellStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.Center });
             Add("TrackViewCellStyle", trackViewCellStyle);
 
-            Add("TrackViewCellDataTemplate", new DataTemplate(CreateTrackViewCell));
+            Add("TrackViewCellDataTemplate", CreateTrackTemplate());
 
             var tracksListViewStyle = new Style(typeof(ListView));
             tracksListViewStyle.Setters.Add(new Setter { Property = ListView.SeparatorColorProperty, Value = Color.Transparent });
@@ -149,7 +143,7 @@ namespace Lorrorix.Themes
             aspectRatioButtonStyle.Setters.Add(new Setter { Property = Button.TextProperty, Value = "\uEA10" });
             Add("AspectRatioButtonStyle1", aspectRatioButtonStyle);
 
-            Add("PlaybackControlsTemplate", new ControlTemplate(CreatePlaybackControls));
+            Add("PlaybackControlsTemplate", new ControlTemplate(() => new fi { parentValues = new object[] { this } }.LoadDataTemplate()));
         }
 
         /// <summary>

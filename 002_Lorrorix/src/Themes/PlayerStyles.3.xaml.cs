@@ -6,6 +6,7 @@ namespace Lorrorix.Themes {
     public partial class PlayerStyles : ResourceDictionary {
 
         private sealed partial class fi {
+            internal object[] parentValues;
 
             /// <summary>
             /// Builds the player control template in code: a Grid holding the main panel, with the
@@ -100,7 +101,7 @@ namespace Lorrorix.Themes {
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Center
                 };
-                var tracksButton = new Button { Style = (Style)FindResource("TracksButtonStyle1") };
+                var tracksButton = new Button { Style = (Style)FindResource("TracksButtonStyle") };
                 tracksPanel.Children.Add(tracksButton);
                 buttonBar.Children.Add(tracksPanel);
                 RegisterName(nameScope, "TracksButton", tracksButton);
@@ -207,7 +208,7 @@ namespace Lorrorix.Themes {
                 RegisterName(nameScope, labelName, label);
 
                 var listView = new ListView {
-                    ItemTemplate = (DataTemplate)FindResource("TrackViewCellDataTemplate1"),
+                    ItemTemplate = (DataTemplate)FindResource("TrackViewCellDataTemplate"),
                     Style = (Style)FindResource("TracksListViewStyle")
                 };
                 section.Children.Add(listView);

@@ -12,6 +12,7 @@ namespace Lorrorix.Themes
         {
             // Loads the XAML styles; without it this dictionary stays empty.
             InitializeComponent();
+            InitializeStyles();
         }
     }
 }

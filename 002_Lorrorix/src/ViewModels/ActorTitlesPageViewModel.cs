@@ -1,5 +1,6 @@
 using Akavache;
 using RennoTra.Common;
+using RennoTra.Common.Extensions;
 using MarcTron.Plugin;
 using Lorrorix.Events;
 using Lorrorix.Models;
@@ -11,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -203,7 +205,7 @@ namespace Lorrorix.ViewModels
                 SwipeMMovieListResponse result = new SwipeMMovieListResponse();
 
                 // A null Actor throws here, and the exception is caught and logged below.
-                result = await _swipeMService.Search(page: page, person_id: Actor.PersonId);
+                result = await _swipeMService.Search(page: page, personId: Actor.PersonId);
 
                 // The list is cleared only after the search returns, so old titles stay visible
                 // until new data arrives.

@@ -12,8 +12,6 @@ using Lorrorix.Services;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation;
-using Prism.Services;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -365,7 +363,7 @@ namespace Lorrorix.ViewModels
                         { "Actor", model }
                     };
 
-                    NavigateToView($"{nameof(Views.Content.TitlesView)}", navParam, useModalNavigation: true, forceTabNavigation: true);
+                    NavigateToView($"{nameof(Views.TitlesView)}", navParam, useModalNavigation: true, forceTabNavigation: true);
                 }
             }
             catch (Exception ex)

@@ -7,6 +7,7 @@ using Lorrorix.Models;
 using Lorrorix.Services;
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 using RennoTra.Common.Extensions;
 using System.Collections.Generic;
 using Xamarin.Forms;

@@ -17,7 +17,6 @@ using Akavache;
 using RennoTra.Common.Extensions;
 using Xamarin.Forms;
 using Lorrorix.Events;
-using Prism.Common;
 
 namespace Lorrorix.ViewModels
 {

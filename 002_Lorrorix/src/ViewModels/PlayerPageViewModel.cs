@@ -12,6 +12,7 @@ using Prism.Navigation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
@@ -710,7 +711,7 @@ namespace Lorrorix.ViewModels
                 }
 
                 var movieTitle = System.IO.Path.GetFileNameWithoutExtension(HttpUtility.UrlDecode(MovieUrl));
-                subtitlePath = await SubtitleApi.GetSubtitle(App.SwipeBaseUrl, MovieDetail.Id, movieTitle, folder);
+                subtitlePath = await atr.GetSubtitle(App.SwipeBaseUrl, MovieDetail.Id, movieTitle, folder);
                 if (string.IsNullOrWhiteSpace(subtitlePath))
                 {
                     if (!silentLoad)

@@ -107,6 +107,11 @@ namespace Lorrorix.ViewModels
 
         }
 
+        protected void OnRootNavigationRequested(RootNavigationRequestedEventArgs e)
+        {
+            RootNavigationRequested?.Invoke(this, e);
+        }
+
         public virtual void SetResources()
         {
 

@@ -9,7 +9,6 @@ namespace Lorrorix.ViewModels
     using System.Reflection;
     using System.Threading.Tasks;
     using RennoTra.Common;
-    using RennoTra.Common.Enums;
     using RennoTra.Common.Extensions;
     using RennoTra.Common.Models;
     using Akavache;

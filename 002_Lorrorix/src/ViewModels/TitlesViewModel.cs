@@ -16,7 +16,6 @@ using RennoTra.Common;
 using Akavache;
 using Lorrorix.Events;
 using RennoTra.Common.Extensions;
-using Xamarin.CommunityToolkit.Extensions;
 
 namespace Lorrorix.ViewModels {
     public class TitlesViewModel : ChildBaseViewModel {

@@ -2,7 +2,6 @@ using System;
 using FFImageLoading.Forms;
 using Prism;
 using Prism.Events;
-using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
@@ -36,9 +35,9 @@ namespace Lorrorix.Views
                                 .SetUseSafeArea(true);
             }
 
-            NavigationPage.SetHasNavigationBar(this, false);
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, false);
 
-            NavigationPage.SetBackButtonTitle(this, "");
+            Xamarin.Forms.NavigationPage.SetBackButtonTitle(this, "");
         }
         protected override void OnAppearing()
         {

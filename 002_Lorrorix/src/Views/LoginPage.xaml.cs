@@ -1,4 +1,3 @@
-using Lorrorix.ViewModels.Login;
 
 using Xamarin.Forms;
 

@@ -12,6 +12,9 @@ namespace Lorrorix.Views
 
     public partial class TitleDetailPage : BaseContentPage
     {
+        private BaseContentPage pageRoot;
+        private Grid AdContainer;
+
         /// <summary>
         /// Builds the page in code; named elements are registered so FindByName resolves them.
         /// </summary>
@@ -95,13 +98,7 @@ namespace Lorrorix.Views
             titlesCarousel.SetBinding(ItemsView.ItemsSourceProperty, new Binding("Titles"));
             Grid.SetRow(titlesCarousel, 1);
             titlesCarousel.SetBinding(CarouselView.CurrentItemProperty, new Binding("SelectedTitle", BindingMode.TwoWay));
-            var titleTemplateLoader = new TitleTemplateLoader
-            {
-                parentValues = new object[] { null, titlesCarousel, rootGrid, this },
-                root = this
-            };
-            var titleTemplate = new DataTemplate(titleTemplateLoader.LoadDataTemplate);
-            titleTemplateLoader.parentValues[0] = titleTemplate;
+            var titleTemplate = new DataTemplate(LoadTitleDetailTemplate);
             titlesCarousel.ItemTemplate = titleTemplate;
             rootGrid.Children.Add(titlesCarousel);
 

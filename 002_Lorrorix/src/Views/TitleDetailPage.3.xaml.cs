@@ -1,4 +1,3 @@
-using Lorrorix.Views.Base;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -14,7 +13,7 @@ namespace Lorrorix.Views
 		private void __InitComponentRuntime() {
             this.LoadFromXaml(typeof(TitleDetailPage));
 			// FindByName returns null when no element has that name.
-			pageRoot = this.FindByName<Lorrorix.Views.Base.BaseContentPage>("pageRoot");
+			pageRoot = this.FindByName<Lorrorix.Views.BaseContentPage>("pageRoot");
 			AdContainer = this.FindByName<global::Xamarin.Forms.Grid>("AdContainer");
 		}
 		

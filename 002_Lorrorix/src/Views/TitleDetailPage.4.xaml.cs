@@ -218,7 +218,7 @@ namespace Lorrorix.Views
             timeIcon.Data = Icons.IconTime;
             // Unlike the other lookups, this resource must be a Brush and not a Color, or the cast
             // throws.
-            timeIcon.Fill = (Brush)StaticResource("AccentLight");
+            timeIcon.Fill = (Color)StaticResource("AccentLight");
             timeIcon.HeightRequest = 16;
             timeIcon.WidthRequest = 16;
             timeIcon.Margin = new Thickness(0, 1, 0, 0);

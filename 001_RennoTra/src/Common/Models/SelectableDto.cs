@@ -6,8 +6,8 @@ namespace RennoTra.Common.Models
     public class SelectableDto
     {
         public string Image { get; set; }
-        public string Data { get; set; }
+        public virtual string Data { get; set; }
         public string Name { get; set; }
-        public bool IsSelected { get; set; }
+        public virtual bool IsSelected { get; set; }
     }
 }

@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Lorrorix.Resources.Langs
 {
-    [XamlFilePath("Langs\\Language_es.xaml")]
     public partial class Language_es : global::Xamarin.Forms.ResourceDictionary
     {
     	public Language_es()

@@ -2,7 +2,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Lorrorix.Resources.Langs
 {
-    [XamlFilePath("Langs\\Language_fr.xaml")]
     public partial class Language_fr : global::Xamarin.Forms.ResourceDictionary
     {
         public Language_fr()
