@@ -405,8 +405,6 @@ namespace Lorrorix
 
         public App()
         {
-            InitializeComponent();
-
             Initializer.Initialize(false, false);
             JsonConvert.DefaultSettings = () => new JsonSerializerSettings
             {
@@ -467,6 +465,9 @@ namespace Lorrorix
         {
             try
             {
+                // Prism calls this from the base constructor, before the body of App(), so the
+                // resources are loaded here, ahead of the language dictionary that InitiateApp adds.
+                InitializeComponent();
                 await InitiateApp(Container.Resolve<ISecureBlobCache>());
 
                 Core.Initialize();
