@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading;
 using Akavache;
+using RennoTra.Common.Extensions;
 using Lorrorix.Host;
 using Xunit;
 
@@ -13,12 +14,17 @@ namespace Lorrorix.Tests
 {
     /// <summary>
     /// Starts the app as the host does, against the servers on 127.0.0.1 port 80 (the catalogue
-    /// hosts the code names point there), with a fresh data folder for each run.
+    /// hosts the code names point there), with a fresh data folder for each run. LORRORIX_TEST_PORT
+    /// names another port; the catalogue setting "Url" then points there.
     /// </summary>
     public static class AppRun
     {
         private static readonly object Gate = new object();
         private static bool _serversUp;
+
+        public static string Port { get; } = Environment.GetEnvironmentVariable("LORRORIX_TEST_PORT") ?? "80";
+
+        public static string Server { get; } = Port == "80" ? "http://127.0.0.1" : $"http://127.0.0.1:{Port}";
 
         public static AppHost Start()
         {
@@ -26,8 +32,10 @@ namespace Lorrorix.Tests
             var data = Path.Combine(Path.GetTempPath(), "lorrorix-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
-            Environment.SetEnvironmentVariable("LORRORIX_API_URL", "http://127.0.0.1");
+            Environment.SetEnvironmentVariable("LORRORIX_API_URL", Server);
             BlobCache.Secure = null;
+            if (Port != "80")
+                BlobCache.Secure.SaveSetting("Url", $"http://movie-catalog.example:{Port}").GetAwaiter().GetResult();
             AppHost.Toasts.Shown.Clear();
             return AppHost.Start();
         }
@@ -42,7 +50,7 @@ namespace Lorrorix.Tests
                     return;
                 }
                 var entry = Assembly.Load("Servers").EntryPoint;
-                new Thread(() => entry.Invoke(null, new object[] { new[] { "80" } })) { IsBackground = true }.Start();
+                new Thread(() => entry.Invoke(null, new object[] { new[] { Port } })) { IsBackground = true }.Start();
                 for (var i = 0; i < 100 && !Answers(); i++)
                     Thread.Sleep(100);
                 _serversUp = true;
@@ -54,7 +62,7 @@ namespace Lorrorix.Tests
             try
             {
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
-                return client.GetAsync("http://127.0.0.1/swm/cate/list").Result.IsSuccessStatusCode;
+                return client.GetAsync($"{Server}/swm/cate/list").Result.IsSuccessStatusCode;
             }
             catch
             {
