@@ -12,7 +12,7 @@ namespace Lorrorix.Tests
         public void StartShowsTheFirstPageOfTheFirstCategory()
         {
             using var host = AppRun.Start();
-            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0));
+            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count(m => !m.IsAd) == 50));
 
             host.Settle();
             var titles = host.Loop.Invoke(() => (TitlesViewModel)App.ActiveChildVM);
