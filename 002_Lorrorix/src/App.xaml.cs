@@ -416,6 +416,7 @@ namespace Lorrorix
         {
             //Register the connectivity changed event
             Connectivity.ConnectivityChanged += HandleConnectivityChanged;
+            Container.Resolve<IEventAggregator>().GetEvent<InitiateLoginEvent>().Subscribe(() => NavigationService.NavigateAsync("LoginPage"));
             await NavigationService.NavigateAsync($"app:///NavigationPage/MainPage");
         }
 

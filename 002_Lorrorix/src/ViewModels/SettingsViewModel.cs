@@ -659,7 +659,7 @@ namespace Lorrorix.ViewModels
                     apiModel.IsSelected = false;
                 }
 
-                obj.IsSelected = true;
+                SelectedUrl = obj;
             }
 
             if (obj.IsSelected)
@@ -787,7 +787,7 @@ namespace Lorrorix.ViewModels
 
         void ExecuteSubscribe()
         {
-
+            Xamarin.Forms.Device.OpenUri(new Uri(AppConstant.BaseUrl + AppConstant.MemberSubscribeUrl));
         }
 
         async void ExecuteLogOut()
