@@ -14,8 +14,6 @@ using Prism.Ioc;
 using RennoTra.Common.Events;
 using RennoTra.Common.Extensions;
 using RennoTra.Common.Models;
-using RennoTra.Core;
-using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -34,6 +32,9 @@ namespace Lorrorix.Tests
         }
 
         private static readonly System.Reflection.PropertyInfo Player = typeof(App).GetProperty(nameof(App.MediaPlayer));
+
+        // The servers' endpoint lookup maps every domain to this server.
+        private static string Lookup => $"http://127.0.0.1:{AppRun.Port}";
 
         private static string Get(string key) => BlobCache.Secure.GetSetting(key).GetAwaiter().GetResult();
 
@@ -76,7 +77,7 @@ namespace Lorrorix.Tests
 
         private static void LogIn(AppHost host, string email, string password)
         {
-            Assert.IsType<LoginPage>(host.ShownPage());
+            Assert.True(host.WaitFor(() => host.ShownPage() is LoginPage));
             Do(host, "type", "entry:", email);
             Do(host, "type", "entry:", password, true);
             Do(host, "tap", "<Login>");
@@ -129,7 +130,7 @@ namespace Lorrorix.Tests
             Do(host, "tap", "(AddEndpointUrl)");
             Do(host, "type", "entry:", "Hulu.com");
             Do(host, "tap", "(SaveEndpointEdit)");
-            Assert.True(host.WaitFor(() => Get("Url") == AppRun.Server && App.SwipeBaseUrl == AppRun.Server));
+            Assert.True(host.WaitFor(() => Get("Url") == Lookup && App.SwipeBaseUrl == Lookup));
             Assert.Contains("<Hulu.com> *", host.Text());
             Do(host, "tap", "(AddEndpointUrl)");
             Do(host, "type", "entry:", "netflix.com");
@@ -187,7 +188,7 @@ namespace Lorrorix.Tests
             }
             Do(host, "tap", "(DeleteEndpointUrl)");
             Assert.Equal("netflix.com", host.Loop.Invoke(() => vm.SelectedUrl?.Data));
-            Assert.Equal(AppRun.Server, App.SwipeBaseUrl);
+            Assert.Equal(Lookup, App.SwipeBaseUrl);
 
             Run(host, () => vm.AddEndpointUrlCommand.Execute());
             var own = host.Loop.Invoke(() => vm.Urls.Where(u => !u.IsDefault).ToList());
