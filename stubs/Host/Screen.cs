@@ -96,7 +96,7 @@ namespace Lorrorix.Host
                         Line(indent + text.Trim());
                     break;
                 case Button button:
-                    Line($"{indent}{Mark(button)} <{button.Text}>{(IsSelectedItem(button) ? " *" : "")}");
+                    Line($"{indent}{Mark(button)} <{(button.Text?.Any(char.IsLetterOrDigit) == true ? button.Text : button.StyleId ?? button.Text)}>{(IsSelectedItem(button) ? " *" : "")}");
                     break;
                 case Entry entry:
                     Line($"{indent}{Mark(entry)} entry: {(entry.IsPassword && !string.IsNullOrEmpty(entry.Text) ? "***" : entry.Text)} ({entry.Placeholder})");
@@ -109,6 +109,9 @@ namespace Lorrorix.Host
                     break;
                 case BottomTabItem tab:
                     Line($"{indent}{Mark(tab)} tab {(tab.IconImageSource as FileImageSource)?.File}{(tab.IsSelected ? " *" : "")}");
+                    break;
+                case ProgressBar bar:
+                    Line($"{indent}progress {bar.Progress:P0}");
                     break;
                 case ActivityIndicator indicator:
                     if (indicator.IsRunning)

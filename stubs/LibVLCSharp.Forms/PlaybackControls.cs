@@ -1,5 +1,6 @@
 // Stand-in for LibVLCSharp.Forms' PlaybackControls: the properties the app's player XAML and control template use, the
-// template the app keeps under the resource key "PlaybackControlsTemplate", and a PlayPauseButton that plays or pauses.
+// template the app keeps under the resource key "PlaybackControlsTemplate", a PlayPauseButton that plays or pauses, and the
+// elapsed and remaining time in the template's labels, once a second.
 using System;
 using LibVLCSharp.Shared;
 using Xamarin.Forms;
@@ -8,7 +9,8 @@ namespace LibVLCSharp.Forms.Shared
 {
     public class PlaybackControls : TemplatedView
     {
-        public static readonly BindableProperty MediaPlayerProperty = Create<MediaPlayer>(nameof(MediaPlayer));
+        public static readonly BindableProperty MediaPlayerProperty = BindableProperty.Create(nameof(MediaPlayer), typeof(MediaPlayer), typeof(PlaybackControls),
+            propertyChanged: (b, o, n) => ((PlaybackControls)b).Watch((MediaPlayer)o, (MediaPlayer)n));
         public static readonly BindableProperty ErrorMessageProperty = Create<string>(nameof(ErrorMessage));
         public static readonly BindableProperty BufferingProgressProperty = Create<double>(nameof(BufferingProgress));
         public static readonly BindableProperty MainColorProperty = Create(nameof(MainColor), Color.Default);
@@ -34,6 +36,8 @@ namespace LibVLCSharp.Forms.Shared
         public static readonly BindableProperty AspectRatioButtonStyleProperty = Create<Style>(nameof(AspectRatioButtonStyle));
 
         private Button _playPauseButton;
+        private Label _elapsed, _remaining;
+        private long _second = -1;
 
         public PlaybackControls()
         {
@@ -73,6 +77,8 @@ namespace LibVLCSharp.Forms.Shared
                 _playPauseButton.Clicked -= OnPlayPauseClicked;
             }
             _playPauseButton = GetTemplateChild("PlayPauseButton") as Button;
+            _elapsed = GetTemplateChild("ElapsedTimeLabel") as Label;
+            _remaining = GetTemplateChild("RemainingTimeLabel") as Label;
             if (_playPauseButton != null)
             {
                 _playPauseButton.Clicked += OnPlayPauseClicked;
@@ -93,6 +99,27 @@ namespace LibVLCSharp.Forms.Shared
             {
                 MediaPlayer.Play();
             }
+        }
+
+        private void Watch(MediaPlayer old, MediaPlayer now)
+        {
+            if (old != null)
+                old.TimeChanged -= OnTimeChanged;
+            if (now != null)
+                now.TimeChanged += OnTimeChanged;
+        }
+
+        private void OnTimeChanged(object sender, MediaPlayerTimeChangedEventArgs e)
+        {
+            if (e.Time / 1000 == _second)
+                return;
+            _second = e.Time / 1000;
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                var length = MediaPlayer?.Length ?? 0;
+                if (_elapsed != null) _elapsed.Text = TimeSpan.FromMilliseconds(e.Time).ToString(@"h\:mm\:ss");
+                if (_remaining != null) _remaining.Text = TimeSpan.FromMilliseconds(Math.Max(0, length - e.Time)).ToString(@"h\:mm\:ss");
+            });
         }
 
         private static BindableProperty Create<T>(string name, T defaultValue = default) =>

@@ -89,7 +89,8 @@ app.MapGet("/swm/movie/actor/{category}", (string category, int? offset, int? li
 app.MapGet("/swm/subtitle-link/{id}", (string id, HttpRequest r) =>
 {
     if (Find(id) is not { } m) return Results.NotFound();
-    var files = srts.Where(f => m.Stream != null && Release(f) == Path.GetFileNameWithoutExtension(m.Stream)).ToList();
+    // Only the "movie" category's titles have links here; the others find theirs on the subtitles server alone.
+    var files = srts.Where(f => m.Stream != null && Eq(m.Category, "movie") && Release(f) == Path.GetFileNameWithoutExtension(m.Stream)).ToList();
     var links = files.Count == 0 ? [] : new List<Dictionary<string, string>> { files.ToDictionary(Lang, f => Media(r, f)) };
     return Results.Json(new { data = new { links } });
 });
