@@ -13,12 +13,16 @@ using Xunit;
 
 namespace Lorrorix.Tests
 {
-    public class PlayerTests
+    public class PlayerTests : IDisposable
     {
+        // The next start must not find this app's child view model.
+        public void Dispose() => App.ActiveChildVM = null;
+
         private static readonly string Srt = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/Servers/data/media/sample-en.srt");
 
         private static AppHost Start(bool openSubtitles = true, string category = null)
         {
+            App.ActiveChildVM = null;
             Environment.SetEnvironmentVariable("OPENSUBTITLES_URL", openSubtitles ? AppRun.Server + "/opensubtitles" : "http://127.0.0.1:9");
             var host = AppRun.Start();
             Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0));
