@@ -37,6 +37,7 @@ namespace Lorrorix.Tests
             if (Port != "80")
                 BlobCache.Secure.SaveSetting("Url", $"http://movie-catalog.example:{Port}").GetAwaiter().GetResult();
             AppHost.Toasts.Shown.Clear();
+            App.ActiveChildVM = null;
             return AppHost.Start();
         }
 
