@@ -26,6 +26,8 @@ namespace Lorrorix.Tests
 
         public static string Server { get; } = Port == "80" ? "http://127.0.0.1" : $"http://127.0.0.1:{Port}";
 
+        public static string Catalogue { get; } = Port == "80" ? "http://movie-catalog.example" : $"http://movie-catalog.example:{Port}";
+
         public static AppHost Start()
         {
             EnsureServers();
@@ -35,7 +37,7 @@ namespace Lorrorix.Tests
             Environment.SetEnvironmentVariable("LORRORIX_API_URL", Server);
             BlobCache.Secure = null;
             if (Port != "80")
-                BlobCache.Secure.SaveSetting("Url", $"http://movie-catalog.example:{Port}").GetAwaiter().GetResult();
+                BlobCache.Secure.SaveSetting("Url", Catalogue).GetAwaiter().GetResult();
             AppHost.Toasts.Shown.Clear();
             App.ActiveChildVM = null;
             return AppHost.Start();

@@ -93,7 +93,7 @@ namespace Lorrorix.Tests
             using var host = Start();
             var vm = Play(host, Detail(host, "t032"));
 
-            Assert.Equal($"http://movie-catalog.example:{AppRun.Port}/media/sample.mp4", vm.MovieUrl);
+            Assert.Equal($"{AppRun.Catalogue}/media/sample.mp4", vm.MovieUrl);
             Assert.Equal(vm.MovieUrl, vm.MediaPlayer.Media.Mrl);
             Assert.Same(vm.MediaPlayer, App.MediaPlayer);
             var first = FirstTime(host, vm);
@@ -212,7 +212,7 @@ namespace Lorrorix.Tests
             Assert.True(host.WaitFor(() => detail.SelectedTitle.CanPlayTrailer));
             var vm = Play(host, detail, trailer: true);
 
-            Assert.Equal($"http://movie-catalog.example:{AppRun.Port}/media/sample.mp4", vm.MediaPlayer.Media.Mrl);
+            Assert.Equal($"{AppRun.Catalogue}/media/sample.mp4", vm.MediaPlayer.Media.Mrl);
             Assert.True(host.WaitFor(() => vm.MediaPlayer.Time > 5500));
             var recent = Recents(host)[0];
             Assert.Equal("t003", recent.Id);
