@@ -105,6 +105,7 @@ namespace Lorrorix.ViewModels
 					CurrChildViewBase.IsRefreshEnableUpdated += OnIsRefreshEnableUpdated;
 					CurrChildViewBase.RootNavigationRequested += RootNavigationFromChildViewRequested;
 					CurrChildViewBase.ChildViewTitleUpdated += ChildViewTitleUpdated;
+					CurrChildViewTitle = CurrChildViewBase.Title;
 				}
 
 			}
