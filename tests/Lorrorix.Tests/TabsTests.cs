@@ -48,15 +48,17 @@ namespace Lorrorix.Tests
             using var h = Start();
             var main = Main(h);
             var seen = new List<string>();
-            foreach (var (tab, vm, title) in new[] { ("clock", typeof(RecentTitlesViewModel), "Recently viewed"), ("heart", typeof(FavoritesViewModel), "Favourites"), ("persons", typeof(ActorsViewModel), "Actors") })
-                for (var i = 0; i < 2; i++)
+            for (var i = 0; i < 2; i++)
+            {
+                foreach (var (tab, vm, title) in new[] { ("clock", typeof(RecentTitlesViewModel), "Recently viewed"), ("heart", typeof(FavoritesViewModel), "Favourites"), ("persons", typeof(ActorsViewModel), "Actors") })
                 {
                     Do(h, "tap", $"# tab {tab}");
                     Assert.True(h.WaitFor(() => App.ActiveChildVM?.GetType() == vm && main.CurrChildViewTitle == title && main.ShowTitleBar));
                     Assert.Same(App.ActiveChildVM, main.CurrChildViewBase);
-                    Do(h, "tap", "# tab videos");
-                    Assert.True(h.WaitFor(() => App.ActiveChildVM is TitlesViewModel && !main.ShowTitleBar));
                 }
+                Do(h, "tap", "# tab videos");
+                Assert.True(h.WaitFor(() => App.ActiveChildVM is TitlesViewModel && !main.ShowTitleBar && Titles(h).Count == 50));
+            }
             Do(h, "tap", "# tab persons");
             Assert.True(h.WaitFor(() => main.ShowRefresh && main.IsRefreshEnabled));
             var refreshed = 0;
@@ -108,9 +110,8 @@ namespace Lorrorix.Tests
         {
             using var h = Start();
             var vm = Vm<TitlesViewModel>(h, "TitlesView");
-            Do(h, "tap", @"# \(GoToTitleFilterPage\)");
-            Assert.True(h.WaitFor(() => PopupNavigation.Instance.PopupStack.FirstOrDefault() is TitlesFilterPage p && ((TitlesFilterPageViewModel)p.BindingContext).Countries.Count > 0));
-            var filter = h.Loop.Invoke(() => (TitlesFilterPageViewModel)PopupNavigation.Instance.PopupStack[0].BindingContext);
+            var filter = OpenFilter(h);
+            Assert.IsType<TitlesFilterPage>(PopupNavigation.Instance.PopupStack[0]);
             Assert.Equal("All", filter.Genres[0]);
             Assert.Equal("All", filter.Countries[0]);
             Assert.Equal(filter.Genres.Skip(1), BlobCache.Secure.GetObject<SwipeMStringListResponse>("Genres").Wait().Data);
@@ -121,8 +122,7 @@ namespace Lorrorix.Tests
             Assert.All(Titles(h), m => Assert.Contains("Action", m.Genre));
             Assert.True(vm.Movies[5].IsAd);
 
-            Do(h, "tap", @"# \(GoToTitleFilterPage\)");
-            Assert.True(h.WaitFor(() => h.Text().Contains("picker: Action")));
+            OpenFilter(h);
             Do(h, "type", @"# entry:  \(Enter title\)", "Road");
             Do(h, "pick", "# picker: Action", "0");
             Do(h, "pick", "# picker: - of All, France", "1");
@@ -133,8 +133,7 @@ namespace Lorrorix.Tests
 
             foreach (var close in new[] { @"# \(tap\)", null })
             {
-                Do(h, "tap", @"# \(GoToTitleFilterPage\)");
-                Assert.True(h.WaitFor(() => h.Text().Contains("== popup")));
+                OpenFilter(h);
                 if (close == null)
                     Assert.Null(Commands.Execute(h, "outside"));
                 else
@@ -144,19 +143,54 @@ namespace Lorrorix.Tests
                 Assert.Equal(4, Titles(h).Count);
             }
 
-            Do(h, "tap", @"# \(GoToTitleFilterPage\)");
-            Assert.True(h.WaitFor(() => h.Text().Contains("<Reset>")));
+            OpenFilter(h);
             Do(h, "tap", "# <Reset>");
             Assert.True(h.WaitFor(() => Titles(h).Count == 50 && !vm.IsFilterApplied && !vm.IsLoading));
 
-            Do(h, "tap", @"# \(GoToTitleFilterPage\)");
-            Assert.True(h.WaitFor(() => h.Text().Contains("<Apply>")));
+            OpenFilter(h);
             Do(h, "pick", "# picker: - of All, Action", "2");
             Do(h, "tap", "# <Apply>");
             Assert.True(h.WaitFor(() => vm.IsFilterApplied && Titles(h).Count < 50 && !vm.IsLoading));
             h.Back();
             Assert.True(h.WaitFor(() => !vm.IsFilterApplied && Titles(h).Count == 50 && !vm.IsLoading));
             Assert.IsType<MainPage>(h.ShownPage());
+        }
+
+        static TitlesFilterPageViewModel OpenFilter(AppHost h)
+        {
+            Do(h, "tap", @"# \(GoToTitleFilterPage\)");
+            Assert.True(h.WaitFor(() => PopupNavigation.Instance.PopupStack.FirstOrDefault()?.BindingContext is TitlesFilterPageViewModel f && f.Countries.Count > 0 && !f.IsLoading));
+            return h.Loop.Invoke(() => (TitlesFilterPageViewModel)PopupNavigation.Instance.PopupStack[0].BindingContext);
+        }
+
+        [Fact]
+        public void AllIsNoFilterRankingIsOneAndFewResultsGetOneAdAtHalf()
+        {
+            using var h = Start();
+            var vm = Vm<TitlesViewModel>(h, "TitlesView");
+            OpenFilter(h);
+            Do(h, "pick", @"# picker: \S+ of All, Action", "0");
+            Do(h, "pick", @"# picker: \S+ of All, France", "0");
+            Do(h, "tap", "# <Apply>");
+            Assert.True(h.WaitFor(() => PopupNavigation.Instance.PopupStack.Count == 0 && !vm.IsLoading && Titles(h).Count == 50));
+            Assert.False(vm.IsFilterApplied);
+
+            var f = OpenFilter(h);
+            h.Loop.Invoke(() => f.SearchCriteria.ShowTopRated = true);
+            Do(h, "pick", @"# picker: \S+ of All, France", "3");
+            Do(h, "tap", "# <Apply>");
+            Assert.True(h.WaitFor(() => vm.IsFilterApplied && !vm.IsLoading && Titles(h).Count == 5));
+            Assert.All(Titles(h), m => Assert.True(m.ImdbScore >= 7));
+            Assert.Equal(new[] { 3 }, vm.Movies.Select((m, i) => m.IsAd ? i : -1).Where(i => i >= 0));
+
+            f = OpenFilter(h);
+            Assert.True(f.SearchCriteria.ShowTopRated);
+            h.Loop.Invoke(() => f.SearchCriteria.ShowTopRated = false);
+            Do(h, "type", @"# entry:  \(Enter title\)", "Road");
+            Do(h, "tap", "# <Apply>");
+            Assert.True(h.WaitFor(() => !vm.IsLoading && Titles(h).Count == 1 && vm.Movies.Count == 2));
+            Assert.Equal("Lost Road", vm.Movies[0].Title);
+            Assert.True(vm.Movies[1].IsAd);
         }
 
         [Fact]
