@@ -35,6 +35,7 @@ namespace Lorrorix.Tests
 
         static AppHost Start()
         {
+            App.ActiveChildVM = null;
             var h = AppRun.Start();
             Assert.True(h.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count == 58 && !vm.IsLoading));
             return h;
@@ -238,7 +239,14 @@ namespace Lorrorix.Tests
             Assert.True(h.WaitFor(() => vm.Movies.Count == 4));
             Assert.Equal(new[] { "t004", "t002", "t003", "t001" }, vm.Movies.Select(m => m.Id));
 
-            foreach (var id in new[] { "t002", "t004", "t003", "t001" })
+            Do(h, "tap", "# Rt003");
+            Assert.True(h.WaitFor(() => h.ShownPage()?.BindingContext is TitleDetailPageViewModel d && d.SelectedTitle?.Movie.Id == "t003"));
+            BlobCache.Secure.InsertObject("Recent Titles", Cached<MovieDataModel>("Recent Titles").Append(Recent("t005", 1)).ToList()).Wait();
+            h.Back();
+            Assert.True(h.WaitFor(() => h.ShownPage() is MainPage && vm.Movies.Count == 5));
+            Assert.Equal("t005", vm.Movies[0].Id);
+
+            foreach (var id in new[] { "t002", "t004", "t005", "t003", "t001" })
             {
                 Do(h, "tap", $@"Rt{id[1..]}\s+# \(RemoveFromRecent\)");
                 Assert.True(h.WaitFor(() => vm.Movies.All(m => m.Id != id)));
