@@ -144,16 +144,15 @@ namespace Lorrorix.Tests
                 Assert.Equal(4, Titles(h).Count);
             }
 
-            OpenFilter(h);
-            Do(h, "tap", "# <Reset>");
-            Assert.True(h.WaitFor(() => Titles(h).Count == 50 && !vm.IsFilterApplied && !vm.IsLoading));
-
+            h.Back();
+            Assert.True(h.WaitFor(() => !vm.IsFilterApplied && Titles(h).Count == 50 && !vm.IsLoading));
             OpenFilter(h);
             Do(h, "pick", "# picker: - of All, Action", "2");
             Do(h, "tap", "# <Apply>");
             Assert.True(h.WaitFor(() => vm.IsFilterApplied && Titles(h).Count < 50 && !vm.IsLoading));
-            h.Back();
-            Assert.True(h.WaitFor(() => !vm.IsFilterApplied && Titles(h).Count == 50 && !vm.IsLoading));
+            OpenFilter(h);
+            Do(h, "tap", "# <Reset>");
+            Assert.True(h.WaitFor(() => Titles(h).Count == 50 && !vm.IsFilterApplied && !vm.IsLoading));
             Assert.IsType<MainPage>(h.ShownPage());
         }
 
