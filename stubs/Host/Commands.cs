@@ -78,8 +78,9 @@ namespace Lorrorix.Host
                         items.SendRemainingItemsThresholdReached();
                         return null;
                     case ("swipe", CarouselView carousel):
-                        var count = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
-                        carousel.Position = Math.Clamp(carousel.Position + (argument == "prev" ? -1 : 1), 0, Math.Max(count - 1, 0));
+                        var shown = carousel.ItemsSource?.Cast<object>().ToList() ?? new System.Collections.Generic.List<object>();
+                        carousel.Position = Math.Clamp(shown.IndexOf(carousel.CurrentItem) + (argument == "prev" ? -1 : 1), 0, Math.Max(shown.Count - 1, 0));
+                        carousel.CurrentItem = shown.ElementAtOrDefault(carousel.Position);
                         return null;
                 }
                 return $"cannot {words[0]} element {number}";

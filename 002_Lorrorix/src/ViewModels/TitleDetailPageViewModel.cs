@@ -140,6 +140,7 @@ namespace Lorrorix.ViewModels
                     SelectedTitle = Titles.FirstOrDefault(t => t.Movie.Id == movie.Id) ?? Titles.First();
 
                     await GetData(model);
+                    PrepareSideTitles();
                 }
                 catch (Exception exc1)
                 {
@@ -149,9 +150,9 @@ namespace Lorrorix.ViewModels
             finally
             {
                 // The handler is attached only after a short delay and after the first
-                // SelectedTitle assignment, so that setting runs without PrepareSideTitles; later
-                // changes to SelectedTitle trigger it. The finally block attaches it even on back
-                // navigation or when no movie is passed.
+                // SelectedTitle assignment, whose neighbours are prepared above; later changes to
+                // SelectedTitle trigger it. The finally block attaches it even on back navigation
+                // or when no movie is passed.
                 await Task.Delay(10);
                 PropertyChanged += TitleDetailPageViewModel_PropertyChanged;
             }
