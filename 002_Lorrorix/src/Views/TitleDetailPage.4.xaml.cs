@@ -216,8 +216,6 @@ namespace Lorrorix.Views
             var timeIcon = new Path();
             timeIcon.SetDynamicResource(VisualElement.StyleProperty, "BasePathStyle");
             timeIcon.Data = Icons.IconTime;
-            // Unlike the other lookups, this resource must be a Brush and not a Color, or the cast
-            // throws.
             timeIcon.Fill = (Color)StaticResource("AccentLight");
             timeIcon.HeightRequest = 16;
             timeIcon.WidthRequest = 16;
