@@ -41,6 +41,14 @@ namespace Lorrorix.Tests
 
         private static string At(AppHost host, int index) => host.Loop.Invoke(() => App.CurrentMovies[index].Title);
 
+        private static T Child<T>(AppHost host) where T : class => host.Loop.Invoke(() => App.ActiveChildVM as T);
+
+        private static void Swipe(AppHost host, string way)
+        {
+            host.Settle();
+            Assert.Null(Commands.Execute(host, $"swipe {Regex.Match(host.Text(), @"\[(\d+)\] list:").Groups[1].Value} {way}"));
+        }
+
         [Fact]
         public void DetailLoadsTheTitleFromTheCatalogue()
         {
@@ -58,11 +66,6 @@ namespace Lorrorix.Tests
             Assert.True(host.WaitFor(() => host.ShownPage().FindByName<Grid>("AdContainer").Children.Single() is MTAdView));
             Assert.Contains("Ana Reyes", host.Text());
         }
-            private static void Swipe(AppHost host, string way)
-        {
-            host.Settle();
-            Assert.Null(Commands.Execute(host, $"swipe {Regex.Match(host.Text(), @"\[(\d+)\] list:").Groups[1].Value} {way}"));
-        }
 
         [Fact]
         public void SwipingLoadsTheNeighbours()
@@ -78,7 +81,6 @@ namespace Lorrorix.Tests
             Assert.Equal(Enumerable.Range(0, 5).Select(i => At(host, i)), vm.Titles.Select(t => t.Movie.Title));
             Assert.Contains(At(host, 2), host.Text());
         }
-        private static T Child<T>(AppHost host) where T : class => host.Loop.Invoke(() => App.ActiveChildVM as T);
 
         [Fact]
         public void FavouriteOnTheDetailShowsOnFavorites()
@@ -151,7 +153,12 @@ namespace Lorrorix.Tests
             Assert.Equal("Dark Harbor", vm.SelectedTitle.Movie.Title);
             Assert.Equal(3, vm.Titles.Count);
             Assert.Contains("Dark Harbor: a adventure story", host.Text());
+            host.Back();
+            Tap(host, "tab clock");
+            Assert.True(host.WaitFor(() => Child<RecentTitlesViewModel>(host)?.Movies.Count == 1));
+            Open(host, "Dark Harbor");
         }
+
         [Fact]
         public void DescriptionIsInTheAppsLanguageThenEnglishThenTheFirst()
         {
@@ -163,6 +170,7 @@ namespace Lorrorix.Tests
             host.Back();
             Assert.Equal("Frozen River：Franceの物語。", Open(host, "Frozen River").SelectedTitle.Description);
         }
+
         [Fact]
         public void NeighbourFlagsFollowTheEndsOfTheList()
         {
@@ -212,5 +220,5 @@ namespace Lorrorix.Tests
             Assert.False(t.CanPlayTrailer);
             Assert.IsType<TitleDetailPage>(host.ShownPage());
         }
-}
+    }
 }
