@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Akavache;
 using Lorrorix.Host;
@@ -35,7 +36,9 @@ namespace Lorrorix.Tests
         {
             Tap(host, title);
             Assert.True(host.WaitFor(() => host.ShownPage() is TitleDetailPage p && p.BindingContext is TitleDetailPageViewModel vm
-                && vm.SelectedTitle?.Movie.Title == title && vm.SelectedTitle.HasDescriptionLoaded && !vm.SelectedTitle.IsCastLoading));
+                && vm.SelectedTitle?.Movie.Title == title && vm.SelectedTitle.HasDescriptionLoaded && !vm.SelectedTitle.IsCastLoading
+                && (typeof(Prism.Mvvm.BindableBase).GetField("PropertyChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(vm) as System.Delegate)
+                    .GetInvocationList().Any(d => d.Method.Name.EndsWith("_PropertyChanged")))); // swipes are followed once OnNavigatedTo is through
             return Vm<TitleDetailPageViewModel>(host);
         }
 
@@ -143,6 +146,7 @@ namespace Lorrorix.Tests
             Assert.True(host.WaitFor(() => vm.Titles.Count == 3 && vm.SelectedTitle.HasTrailer && vm.SelectedTitle.CanPlayTrailer));
             Tap(host, "<>");
             Assert.True(host.WaitFor(() => Vm<PlayerPageViewModel>(host)?.MovieDetail == vm.SelectedTitle.Detail));
+            Assert.True(host.WaitFor(() => App.MediaPlayer?.Time >= 1000)); // the player's start-up seek is done
             host.Back();
             Assert.True(host.WaitFor(() => host.ShownPage() is TitleDetailPage && App.MediaPlayer == null));
             Tap(host, "(PlayTrailer)");
