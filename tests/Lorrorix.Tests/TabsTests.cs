@@ -81,6 +81,7 @@ namespace Lorrorix.Tests
             Assert.True(App.RefreshActorsList);
             Do(h, "tap", "# <anime>");
             Assert.True(h.WaitFor(() => vm.CurrentCategory == "anime" && !vm.IsLoading));
+            h.Settle();
             Assert.False(App.RefreshActorsList);
             Do(h, "tap", "# <movie>");
             Assert.True(h.WaitFor(() => Titles(h).Count == 50 && !vm.IsLoading));
