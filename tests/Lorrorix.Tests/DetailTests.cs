@@ -113,6 +113,7 @@ namespace Lorrorix.Tests
             Assert.True(host.WaitFor(() => Vm<TitleActorsPageViewModel>(host)?.Actors.Count == 9));
             Tap(host, "(GoToActorTitles)", 6);
             Assert.True(host.WaitFor(() => host.ShownPage() is MainPage && Child<TitlesViewModel>(host)?.SelectedActor?.PersonId == all[6].PersonId && !Child<TitlesViewModel>(host).IsLoading));
+            host.Settle();
             Assert.Contains(all[6].NameF, host.Text());
             vm = Open(host, "Quiet Island");
             Tap(host, "(GoToActorTitlesPage)", 1);

@@ -151,6 +151,7 @@ namespace Lorrorix.Tests
             Do(h, "pick", "# picker: - of All, Action", "2");
             Do(h, "tap", "# <Apply>");
             Assert.True(h.WaitFor(() => vm.IsFilterApplied && Titles(h).Count < 50 && !vm.IsLoading));
+            h.Settle();
             OpenFilter(h);
             Do(h, "tap", "# <Reset>");
             Assert.True(h.WaitFor(() => Titles(h).Count == 50 && !vm.IsFilterApplied && !vm.IsLoading));
@@ -210,6 +211,7 @@ namespace Lorrorix.Tests
             Do(h, "tap", $@"# \(GoToActorMovieListPage\)\s+{actor.Name}");
             var titles = Vm<TitlesViewModel>(h, "TitlesView");
             Assert.True(h.WaitFor(() => App.ActiveChildVM == titles && titles.ShowActorAvatar && titles.SelectedActor == actor && !titles.IsLoading && Titles(h).Count > 0));
+            h.Settle();
             Assert.Equal(0, Main(h).SelectedTabIndex);
             Assert.True(titles.IsFilterApplied);
             Assert.Contains(actor.Name, h.Text());
