@@ -98,7 +98,7 @@ namespace Akavache
     {
         private static ISecureBlobCache _secure;
 
-        public static string ApplicationName { get; set; } = "Lorrorix";
+        private const string ApplicationName = "Lorrorix";
 
         public static ISecureBlobCache Secure
         {
