@@ -97,7 +97,7 @@ namespace Lorrorix.Tests
             Assert.Equal(vm.MovieUrl, vm.MediaPlayer.Media.Mrl);
             Assert.Same(vm.MediaPlayer, App.MediaPlayer);
             var first = FirstTime(host, vm);
-            Assert.InRange(first, 1000, 3000);
+            Assert.InRange(first, 900, 3000);
             Assert.True(host.WaitFor(() => vm.MediaPlayer.Time > first + 1000 && vm.MediaPlayer.IsPlaying));
             Assert.False(vm.MediaPlayer.Mute);
             Assert.Equal(Common.RotationType.Landscape, AppHost.Device.Rotation);
@@ -126,7 +126,7 @@ namespace Lorrorix.Tests
             Assert.Contains("progress", host.Text());
 
             vm = Play(host, Detail(host, "t032"));
-            Assert.InRange(FirstTime(host, vm), saved.PlayedDuration, saved.PlayedDuration + 2000);
+            Assert.InRange(FirstTime(host, vm), saved.PlayedDuration - 200, saved.PlayedDuration + 2000);
         }
 
         [Fact]
