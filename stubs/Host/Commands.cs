@@ -74,6 +74,9 @@ namespace Lorrorix.Host
                     case ("toggle", Switch toggle):
                         toggle.IsToggled = !toggle.IsToggled;
                         return null;
+                    case ("toggle", CheckBox box):
+                        box.IsChecked = !box.IsChecked;
+                        return null;
                     case ("more", ItemsView items):
                         items.SendRemainingItemsThresholdReached();
                         return null;

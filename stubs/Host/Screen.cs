@@ -107,6 +107,9 @@ namespace Lorrorix.Host
                 case Switch toggle:
                     Line($"{indent}{Mark(toggle)} switch: {(toggle.IsToggled ? "on" : "off")}");
                     break;
+                case CheckBox box:
+                    Line($"{indent}{Mark(box)} checkbox: {(box.IsChecked ? "on" : "off")}");
+                    break;
                 case BottomTabItem tab:
                     Line($"{indent}{Mark(tab)} tab {(tab.IconImageSource as FileImageSource)?.File}{(tab.IsSelected ? " *" : "")}");
                     break;

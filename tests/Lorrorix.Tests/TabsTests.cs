@@ -178,7 +178,7 @@ namespace Lorrorix.Tests
             Assert.False(vm.IsFilterApplied);
 
             var f = OpenFilter(h);
-            h.Loop.Invoke(() => f.SearchCriteria.ShowTopRated = true);
+            Do(h, "toggle", @"# checkbox: off\s+Show Top Rated");
             Do(h, "pick", @"# picker: \S+ of All, France", "3");
             Do(h, "tap", "# <Apply>");
             Assert.True(h.WaitFor(() => vm.IsFilterApplied && !vm.IsLoading && Titles(h).Count == 5));
@@ -187,7 +187,7 @@ namespace Lorrorix.Tests
 
             f = OpenFilter(h);
             Assert.True(f.SearchCriteria.ShowTopRated);
-            h.Loop.Invoke(() => f.SearchCriteria.ShowTopRated = false);
+            Do(h, "toggle", @"# checkbox: on\s+Show Top Rated");
             Do(h, "type", @"# entry:  \(Enter title\)", "Road");
             Do(h, "tap", "# <Apply>");
             Assert.True(h.WaitFor(() => !vm.IsLoading && Titles(h).Count == 1 && vm.Movies.Count == 2));
