@@ -142,7 +142,7 @@ namespace Lorrorix.Tests
             Do(host, "tap", "(AddEndpointUrl)");
             Do(host, "tap", "(AddEndpointUrl)");
             Assert.Equal(new[] { "Hulu.com", "" }, host.Loop.Invoke(() => vm.Urls.Where(u => !u.IsDefault).Select(u => u.Data).ToArray()));
-            Assert.Single(Regex.Matches(host.Text(), "entry:"));
+            Assert.Single(Regex.Matches(host.Text(), @"entry: .*\(Endpoint URL\)"));
             Assert.Contains("\"Data\":\"Hulu.com\",\"IsSelected\":true", Get("Urls"));
 
             var first = host.Loop.Invoke(() => App.CurrentMovies[0]);
@@ -204,27 +204,28 @@ namespace Lorrorix.Tests
             Assert.Equal("http://default-catalog.example", App.SwipeBaseUrl);
         }
 
+        // My Account's refresh, the only tap on the Settings screen whose command is a lambda.
+        private const string Refresh = "(tap)";
+
         [Fact]
-        public void AccountCommandsFollowTheServersAccount()
+        public void AccountControlsFollowTheServersAccount()
         {
             var (host, vm) = OpenSettings();
             using var _ = host;
             Post("/test/accounts/viewer@lorrorix.test/days", "{\"days\":0}");
-            Run(host, () => vm.Login.Execute());
+            Do(host, "tap", "<Login>");
             LogIn(host, "viewer@lorrorix.test", "viewer-pass");
             Assert.True(host.WaitFor(() => host.ShownPage() is MainPage && App.IsLoggedIn && Get("Token") == App.Token));
             vm = Settings(host);
-            Run(host, () => vm.RefreshAccountCommand.Execute());
+            Assert.Contains("You are not logged in", host.Text());
+            Do(host, "tap", Refresh);
             Assert.True(host.WaitFor(() => vm.IsLoggedIn && vm.AccInfo?.Email == "viewer@lorrorix.test"));
+            Assert.Matches(@"viewer@lorrorix\.test\s+0\s+\[\d+\] <Logout>", host.Text());
 
-            var opened = new List<Uri>();
-            host.Platform.UriOpened += opened.Add;
-            Run(host, () => vm.MemberSubscriptionCommand.Execute());
-            Assert.Equal(new Uri(AppRun.Server + "/subscribe"), Assert.Single(opened));
-
-            Run(host, () => vm.LogOut.Execute());
+            Do(host, "tap", "<Logout>");
             Assert.True(host.WaitFor(() => !vm.IsLoggedIn && App.Token == null && App.Account == null && Get("Token") == null && Get("EnableSound") == null));
-            Run(host, () => vm.RefreshAccountCommand.Execute());
+            Assert.Contains("You are not logged in", host.Text());
+            Do(host, "tap", Refresh);
             Assert.True(host.WaitFor(() => !vm.IsLoggedIn && vm.AccInfo == null));
         }
 
@@ -234,7 +235,8 @@ namespace Lorrorix.Tests
             var (host, vm) = OpenSettings();
             using var _ = host;
             string Pin() => host.Loop.Invoke(() => BlobCache.Secure.Fetch<string>("AppPin").Result);
-            Run(host, () => vm.SavePinCommand.Execute("1234"));
+            Do(host, "type", "entry:", "1234");
+            Do(host, "tap", "<Save>");
             Assert.True(host.WaitFor(() => host.ShownPage() is LoginPage));
             Assert.Null(Pin());
 
@@ -242,22 +244,28 @@ namespace Lorrorix.Tests
             LogIn(host, "viewer@lorrorix.test", "viewer-pass");
             Assert.True(host.WaitFor(() => host.ShownPage() is MainPage && App.IsLoggedIn));
             vm = Settings(host);
-            Run(host, () => vm.SavePinCommand.Execute("1234"));
-            Assert.True(vm.ShowMemberSubscriptionAlertDialog);
+            Do(host, "type", "entry:", "1234");
+            Do(host, "tap", "<Save>");
+            Assert.Contains("You should subscribe to Membership", host.Text());
             Assert.Null(Pin());
-            Run(host, () => vm.CloseMemberSubscriptionDialogCommand.Execute());
+            var opened = new List<Uri>();
+            host.Platform.UriOpened += opened.Add;
+            Do(host, "tap", "<Subscribe>");
+            Assert.Equal(new Uri(AppRun.Server + "/subscribe"), Assert.Single(opened));
+            Do(host, "tap", "<I'll do it later>");
+            Assert.DoesNotContain("<Subscribe>", host.Text());
 
             Post("/test/accounts/viewer@lorrorix.test/days", "{\"days\":30}");
             try
             {
-                Run(host, () => vm.RefreshAccountCommand.Execute());
+                Do(host, "tap", Refresh);
                 Assert.True(host.WaitFor(() => App.Account.SubExpiryDays == 30));
-                Run(host, () => vm.SavePinCommand.Execute("1234"));
+                Do(host, "tap", "<Save>");
                 Assert.True(host.WaitFor(() => vm.IsPinSet && Pin() == "1234"));
-                Assert.False(vm.ShowMemberSubscriptionAlertDialog);
+                Assert.DoesNotContain("<Subscribe>", host.Text());
                 var removed = new List<string>();
                 host.Loop.Invoke(() => App.Instance.Container.Resolve<IEventAggregator>().GetEvent<SetPinValueEvent>().Subscribe(removed.Add));
-                Run(host, () => vm.RemovePinCommand.Execute());
+                Do(host, "tap", "<Remove>");
                 Assert.True(host.WaitFor(() => !vm.IsPinSet && Pin() == null && removed.SequenceEqual(new[] { "" })));
             }
             finally
@@ -271,7 +279,7 @@ namespace Lorrorix.Tests
         {
             var (host, vm) = OpenSettings();
             using var _ = host;
-            Run(host, () => vm.Login.Execute());
+            Do(host, "tap", "<Login>");
             LogIn(host, "viewer@lorrorix.test", "viewer-pass");
             Assert.True(host.WaitFor(() => App.IsLoggedIn));
             var token = App.Token;
@@ -279,7 +287,7 @@ namespace Lorrorix.Tests
             Do(host, "tap", "Enable Sound");
             Do(host, "pick", "picker: ", "4");
             Assert.True(host.WaitFor(() => Get("Language") == "KO" && Get("EnableSound") == "False"));
-            Run(host, () => vm.ResetSettingsCommand.Execute());
+            Do(host, "tap", "<초기화>");
             Assert.True(host.WaitFor(() => Get("EnableSound") == "True" && vm.IsSoundEnabled && Get("Language") == "EN" && App.Language == "EN"));
             Assert.Equal(token, Get("Token"));
             Assert.Equal("viewer@lorrorix.test", host.Loop.Invoke(() => BlobCache.Secure.Fetch<UserProfileModel>("Account").Result.Email));
@@ -292,7 +300,7 @@ namespace Lorrorix.Tests
         {
             var (host, vm) = OpenSettings();
             using var _ = host;
-            Run(host, () => vm.Login.Execute());
+            Do(host, "tap", "<Login>");
             LogIn(host, "viewer@lorrorix.test", "");
             LogIn(host, "viewer@lorrorix.test", "wrong");
             Assert.True(host.WaitFor(() => AppHost.Toasts.Shown.SequenceEqual(new[] { "Authentication failed!" })));
