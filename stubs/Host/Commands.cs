@@ -1,5 +1,6 @@
 // Part of the host stand-in: what a user does with the phone, as input lines.
 using System;
+using System.Globalization;
 using System.Linq;
 using Rg.Plugins.Popup.Services;
 using Sharpnado.Tabs;
@@ -10,7 +11,7 @@ namespace Lorrorix.Host
 {
     public static class Commands
     {
-        public const string Help = "commands: tap N | type N TEXT | pick N INDEX | toggle N | more N | swipe N next|prev | outside | back | net on|off | sleep | resume | quit";
+        public const string Help = "commands: tap N | type N TEXT | pick N INDEX | toggle N | slide N VALUE | more N | swipe N next|prev | outside | back | net on|off | sleep | resume | quit";
 
         /// <summary>
         /// Does what the line says on the last screen's numbered elements; returns a message for a
@@ -62,6 +63,9 @@ namespace Lorrorix.Host
                             return "that button is disabled";
                         ((IButtonController)button).SendClicked();
                         return null;
+                    case ("tap", Cell row) when row.Parent is ListView rows:
+                        rows.NotifyRowTapped(((ITemplatedItemsView<Cell>)rows).TemplatedItems.GetGlobalIndexOfItem(row.BindingContext), row);
+                        return null;
                     case ("tap", _):
                         return XamEffects.Commands.RaiseTap(target) ? null : "nothing happens";
                     case ("type", Entry entry):
@@ -76,6 +80,9 @@ namespace Lorrorix.Host
                         return null;
                     case ("toggle", CheckBox box):
                         box.IsChecked = !box.IsChecked;
+                        return null;
+                    case ("slide", Slider slider) when double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out var value):
+                        slider.Value = value;
                         return null;
                     case ("more", ItemsView items):
                         items.SendRemainingItemsThresholdReached();

@@ -113,6 +113,12 @@ namespace Lorrorix.Host
                 case BottomTabItem tab:
                     Line($"{indent}{Mark(tab)} tab {(tab.IconImageSource as FileImageSource)?.File}{(tab.IsSelected ? " *" : "")}");
                     break;
+                case Slider slider:
+                    Line(FormattableString.Invariant($"{indent}{Mark(slider)} slider: {slider.Value:0.##} of {slider.Minimum:0.##} to {slider.Maximum:0.##}"));
+                    break;
+                case ListView rows:
+                    VisitRows(rows, indent);
+                    break;
                 case ProgressBar bar:
                     Line($"{indent}progress {bar.Progress:P0}");
                     break;
@@ -128,7 +134,7 @@ namespace Lorrorix.Host
                     break;
             }
 
-            if (!(element is ItemsView))
+            if (!(element is ItemsView || element is ListView))
             {
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                     Visit(child, element is Layout || element is ContentView || element is Page || element is ScrollView ? indent : indent + "  ");
@@ -136,6 +142,22 @@ namespace Lorrorix.Host
 
             if (_pendingMark != null && mark != null && _pendingMark.EndsWith(mark))
                 Line($"({Describe(XamEffects.Commands.GetTap(element))})");
+        }
+
+        /// <summary>
+        /// A ListView's rows through their cells' views, each row numbered so that a tap on it
+        /// reaches the ListView as the platform's does.
+        /// </summary>
+        private void VisitRows(ListView list, string indent)
+        {
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            Line($"{indent}list: {rows.Count} rows");
+            for (var i = 0; i < rows.Count; i++)
+            {
+                var cell = rows[i];
+                Line($"{indent}  {Mark(cell)} -");
+                Visit((cell as ViewCell)?.View, indent + "    ");
+            }
         }
 
         private void VisitItems(ItemsView items, string indent)

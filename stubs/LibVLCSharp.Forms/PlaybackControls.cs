@@ -1,8 +1,11 @@
 // Stand-in for LibVLCSharp.Forms' PlaybackControls: the properties the app's player XAML and control template use, the
-// template the app keeps under the resource key "PlaybackControlsTemplate", a PlayPauseButton that plays or pauses, and the
-// elapsed and remaining time in the template's labels, once a second.
+// template the app keeps under the resource key "PlaybackControlsTemplate", and the template's named parts over the
+// MediaPlayer: play/pause, the elapsed and remaining time and the seek bar (once a second), rewind and seek by a fixed step,
+// a user's move of the seek bar, the aspect ratios, and the tracks overlay with libvlc's audio, video and subtitle tracks.
 using System;
+using System.Linq;
 using LibVLCSharp.Shared;
+using LibVLCSharp.Shared.Structures;
 using Xamarin.Forms;
 
 namespace LibVLCSharp.Forms.Shared
@@ -35,9 +38,19 @@ namespace LibVLCSharp.Forms.Shared
         public static readonly BindableProperty SeekButtonStyleProperty = Create<Style>(nameof(SeekButtonStyle));
         public static readonly BindableProperty AspectRatioButtonStyleProperty = Create<Style>(nameof(AspectRatioButtonStyle));
 
-        private Button _playPauseButton;
-        private Label _elapsed, _remaining;
+        private const long SeekStep = 5000;
+
+        // The aspect ratios the AspectRatioButton steps through; null is the video's own.
+        private static readonly string[] AspectRatios = { null, "16:9", "4:3", "1:1" };
+
+        private Button _playPauseButton, _tracksButton, _rewindButton, _seekButton, _aspectRatioButton;
+        private Label _elapsed, _remaining, _aspectRatioLabel;
+        private Slider _seekBar;
+        private View _tracksOverlay;
+        private ListView _audioTracks, _videoTracks, _subtitleTracks;
         private long _second = -1;
+        private bool _followingPosition;
+        private int _aspectRatio;
 
         public PlaybackControls()
         {
@@ -72,17 +85,50 @@ namespace LibVLCSharp.Forms.Shared
         protected override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            if (_playPauseButton != null)
-            {
-                _playPauseButton.Clicked -= OnPlayPauseClicked;
-            }
-            _playPauseButton = GetTemplateChild("PlayPauseButton") as Button;
+            _playPauseButton = Wire(_playPauseButton, "PlayPauseButton", OnPlayPauseClicked);
+            _tracksButton = Wire(_tracksButton, "TracksButton", OnTracksClicked);
+            _rewindButton = Wire(_rewindButton, "RewindButton", OnRewindClicked);
+            _seekButton = Wire(_seekButton, "SeekButton", OnSeekClicked);
+            _aspectRatioButton = Wire(_aspectRatioButton, "AspectRatioButton", OnAspectRatioClicked);
             _elapsed = GetTemplateChild("ElapsedTimeLabel") as Label;
             _remaining = GetTemplateChild("RemainingTimeLabel") as Label;
-            if (_playPauseButton != null)
+            _aspectRatioLabel = GetTemplateChild("AspectRatioLabel") as Label;
+            _tracksOverlay = GetTemplateChild("TracksOverlayView") as View;
+
+            if (_seekBar != null)
+                _seekBar.ValueChanged -= OnSeekBarValueChanged;
+            _seekBar = GetTemplateChild("SeekBar") as Slider;
+            if (_seekBar != null)
+                _seekBar.ValueChanged += OnSeekBarValueChanged;
+
+            foreach (var (name, text) in new[] { ("AudioTracksLabel", "Audio"), ("VideoTracksLabel", "Video"), ("SubtileTracksLabel", "Subtitles") })
             {
-                _playPauseButton.Clicked += OnPlayPauseClicked;
+                if (GetTemplateChild(name) is Label label)
+                    label.Text = text;
             }
+            _audioTracks = Wire(_audioTracks, "AudioTracksListView");
+            _videoTracks = Wire(_videoTracks, "VideoTracksListView");
+            _subtitleTracks = Wire(_subtitleTracks, "SubtitlesTracksListView");
+        }
+
+        private Button Wire(Button old, string name, EventHandler handler)
+        {
+            if (old != null)
+                old.Clicked -= handler;
+            var button = GetTemplateChild(name) as Button;
+            if (button != null)
+                button.Clicked += handler;
+            return button;
+        }
+
+        private ListView Wire(ListView old, string name)
+        {
+            if (old != null)
+                old.ItemTapped -= OnTrackTapped;
+            var list = GetTemplateChild(name) as ListView;
+            if (list != null)
+                list.ItemTapped += OnTrackTapped;
+            return list;
         }
 
         private void OnPlayPauseClicked(object sender, EventArgs e)
@@ -101,12 +147,95 @@ namespace LibVLCSharp.Forms.Shared
             }
         }
 
+        private void OnTracksClicked(object sender, EventArgs e)
+        {
+            if (_tracksOverlay == null)
+                return;
+            _tracksOverlay.IsVisible = !_tracksOverlay.IsVisible;
+            FillTracks();
+        }
+
+        private void OnRewindClicked(object sender, EventArgs e) => SeekBy(-SeekStep);
+
+        private void OnSeekClicked(object sender, EventArgs e) => SeekBy(SeekStep);
+
+        private void SeekBy(long step)
+        {
+            if (MediaPlayer == null)
+                return;
+            var time = Math.Clamp(MediaPlayer.Time + step, 0, Math.Max(0, MediaPlayer.Length));
+            MediaPlayer.Time = time;
+            ShowTime(time);
+        }
+
+        private void OnSeekBarValueChanged(object sender, ValueChangedEventArgs e)
+        {
+            if (_followingPosition || MediaPlayer == null)
+                return;
+            MediaPlayer.Position = (float)(e.NewValue / _seekBar.Maximum);
+            ShowTime((long)(MediaPlayer.Length * e.NewValue / _seekBar.Maximum));
+        }
+
+        private void OnAspectRatioClicked(object sender, EventArgs e)
+        {
+            if (MediaPlayer == null)
+                return;
+            _aspectRatio = (_aspectRatio + 1) % AspectRatios.Length;
+            MediaPlayer.AspectRatio = AspectRatios[_aspectRatio];
+            if (_aspectRatioLabel != null)
+                _aspectRatioLabel.Text = AspectRatios[_aspectRatio] ?? "Original";
+        }
+
+        private void OnTrackTapped(object sender, ItemTappedEventArgs e)
+        {
+            if (MediaPlayer == null || !(e.Item is Track track))
+                return;
+            if (sender == _audioTracks)
+                MediaPlayer.SetAudioTrack(track.Id);
+            else if (sender == _videoTracks)
+                MediaPlayer.SetVideoTrack(track.Id);
+            else
+                MediaPlayer.SetSpu(track.Id);
+            FillTracks();
+        }
+
+        /// <summary>
+        /// Lists libvlc's tracks, with the one in use marked, while the tracks overlay is shown.
+        /// </summary>
+        private void FillTracks()
+        {
+            var player = MediaPlayer;
+            if (player == null || _tracksOverlay?.IsVisible != true)
+                return;
+            Fill(_audioTracks, player.AudioTrackDescription, player.AudioTrack);
+            Fill(_videoTracks, player.VideoTrackDescription, player.VideoTrack);
+            Fill(_subtitleTracks, player.SpuDescription, player.Spu);
+        }
+
+        private static void Fill(ListView list, TrackDescription[] tracks, int selected)
+        {
+            if (list != null)
+                list.ItemsSource = tracks.Select(t => new Track(t.Id, t.Name, t.Id == selected)).ToList();
+        }
+
+        private void OnTracksChanged(object sender, EventArgs e) => Device.BeginInvokeOnMainThread(FillTracks);
+
         private void Watch(MediaPlayer old, MediaPlayer now)
         {
             if (old != null)
+            {
                 old.TimeChanged -= OnTimeChanged;
+                old.ESAdded -= OnTracksChanged;
+                old.ESDeleted -= OnTracksChanged;
+                old.ESSelected -= OnTracksChanged;
+            }
             if (now != null)
+            {
                 now.TimeChanged += OnTimeChanged;
+                now.ESAdded += OnTracksChanged;
+                now.ESDeleted += OnTracksChanged;
+                now.ESSelected += OnTracksChanged;
+            }
         }
 
         private void OnTimeChanged(object sender, MediaPlayerTimeChangedEventArgs e)
@@ -114,12 +243,43 @@ namespace LibVLCSharp.Forms.Shared
             if (e.Time / 1000 == _second)
                 return;
             _second = e.Time / 1000;
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(() => ShowTime(e.Time));
+        }
+
+        /// <summary>
+        /// The elapsed and remaining time and the seek bar at the given time; a paused player
+        /// reports no time after a seek, so a seek shows the time it asked for.
+        /// </summary>
+        private void ShowTime(long time)
+        {
+            var length = MediaPlayer?.Length ?? 0;
+            if (_elapsed != null) _elapsed.Text = TimeSpan.FromMilliseconds(time).ToString(@"h\:mm\:ss");
+            if (_remaining != null) _remaining.Text = TimeSpan.FromMilliseconds(Math.Max(0, length - time)).ToString(@"h\:mm\:ss");
+            if (_seekBar != null && length > 0)
             {
-                var length = MediaPlayer?.Length ?? 0;
-                if (_elapsed != null) _elapsed.Text = TimeSpan.FromMilliseconds(e.Time).ToString(@"h\:mm\:ss");
-                if (_remaining != null) _remaining.Text = TimeSpan.FromMilliseconds(Math.Max(0, length - e.Time)).ToString(@"h\:mm\:ss");
-            });
+                _followingPosition = true;
+                _seekBar.Value = _seekBar.Maximum * time / length;
+                _followingPosition = false;
+            }
+        }
+
+        /// <summary>
+        /// A row of a track list, as TrackViewCellDataTemplate binds it.
+        /// </summary>
+        public class Track
+        {
+            public Track(int id, string name, bool selected)
+            {
+                Id = id;
+                Name = name;
+                Selected = selected;
+            }
+
+            public int Id { get; }
+
+            public string Name { get; }
+
+            public bool Selected { get; }
         }
 
         private static BindableProperty Create<T>(string name, T defaultValue = default) =>

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Akavache;
 using LibVLCSharp.Shared;
 using Lorrorix.Host;
@@ -64,12 +65,20 @@ namespace Lorrorix.Tests
         }
 
         /// <summary>Acts on the first numbered element of the screen whose line holds the text, as a user does.</summary>
-        private static void Do(AppHost host, string verb, string text)
+        private static void Do(AppHost host, string verb, string text, string arg = "")
         {
             Assert.True(host.WaitFor(() => host.Text().Contains(text)));
             var line = host.Text().Split('\n').First(l => l.Contains(text));
-            Assert.Null(Commands.Execute(host, $"{verb} {line.Split('[', ']')[1]}"));
+            Assert.Null(Commands.Execute(host, $"{verb} {line.Split('[', ']')[1]} {arg}".TrimEnd()));
             host.Settle();
+        }
+
+        /// <summary>Pauses the short sample as a user does, once it plays, so that it does not end under the test.</summary>
+        private static void Pause(AppHost host, PlayerPageViewModel vm)
+        {
+            FirstTime(host, vm);
+            Do(host, "tap", "<PlayPauseButton>");
+            Assert.True(host.WaitFor(() => vm.MediaPlayer.State == VLCState.Paused));
         }
 
         private static MovieDataModel[] Recents(AppHost host) =>
@@ -173,6 +182,50 @@ namespace Lorrorix.Tests
                 Assert.Equal(File.ReadAllText(Srt), File.ReadAllText(Path.Combine(FileSystem.AppDataDirectory, "sample-en.srt")));
                 Assert.False(Shown("Subtitle does not exist"));
             }
+        }
+
+        [Fact]
+        public void TracksOverlayListsTheAddedSubtitleAndATapPicksTheTrack()
+        {
+            using var host = Start(openSubtitles: false);
+            var vm = Play(host, Detail(host, "t032"));
+            Assert.True(host.WaitFor(() => vm.DidSubLoaded && vm.MediaPlayer.SpuCount > 0));
+            Pause(host, vm);
+            var subtitle = host.Loop.Invoke(() => vm.MediaPlayer.Spu);
+            Assert.NotEqual(-1, subtitle);
+            Assert.DoesNotContain("Subtitles", host.Text());
+
+            Do(host, "tap", "<TracksButton>");
+            // The number of the Subtitles list's row whose track has the name; a selected row shows the mark first.
+            string Row(string name) => Regex.Match(host.Text().Split("Subtitles\n")[1], $@"\[(\d+)\] -\s+(\[\d+\] <•>\s+)?{name}\n").Groups[1].Value;
+            Assert.True(host.WaitFor(() => Regex.IsMatch(host.Text(), @"Subtitles\s+list: 2 rows\s+\[\d+\] -\s+Disable\s+\[\d+\] -\s+\[\d+\] <•>")));
+            Assert.Null(Commands.Execute(host, $"tap {Row("Disable")}"));
+            Assert.True(host.WaitFor(() => vm.MediaPlayer.Spu == -1));
+            Assert.Matches(@"Subtitles\s+list: 2 rows\s+\[\d+\] -\s+\[\d+\] <•>\s+Disable", host.Text());
+            var track = Regex.Match(host.Text().Split("Subtitles\n")[1], @"\[\d+\] -\n\s+([^\[\s].*)\n").Groups[1].Value;
+            Assert.Null(Commands.Execute(host, $"tap {Row(track)}"));
+            Assert.True(host.WaitFor(() => vm.MediaPlayer.Spu == subtitle));
+
+            Do(host, "tap", "<TracksButton>");
+            Assert.DoesNotContain("Subtitles", host.Text());
+        }
+
+        [Fact]
+        public void SeekAndRewindButtonsAndTheSeekBarMoveTheTime()
+        {
+            using var host = Start();
+            var vm = Play(host, Detail(host, "t032"));
+            Pause(host, vm);
+            var start = host.Loop.Invoke(() => vm.MediaPlayer.Time);
+            Do(host, "tap", "<SeekButton>");
+            Assert.True(host.WaitFor(() => Math.Abs(vm.MediaPlayer.Time - start - 5000) < 500));
+            Assert.Contains(TimeSpan.FromMilliseconds(start + 5000).ToString(@"h\:mm\:ss"), host.Text());
+            Do(host, "tap", "<RewindButton>");
+            Assert.True(host.WaitFor(() => Math.Abs(vm.MediaPlayer.Time - start) < 500));
+
+            Do(host, "slide", "slider:", "0.5");
+            Assert.True(host.WaitFor(() => Math.Abs(vm.MediaPlayer.Time - 6000) < 500));
+            Assert.Matches(@"0:00:06\s+0:00:06\s+\[\d+\] slider: 0\.5 of 0 to 1", host.Text());
         }
 
         [Fact]
