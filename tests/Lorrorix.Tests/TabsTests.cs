@@ -210,7 +210,7 @@ namespace Lorrorix.Tests
             var actor = actors.Actors[1];
             Do(h, "tap", $@"# \(GoToActorMovieListPage\)\s+{actor.Name}");
             var titles = Vm<TitlesViewModel>(h, "TitlesView");
-            Assert.True(h.WaitFor(() => App.ActiveChildVM == titles && titles.ShowActorAvatar && titles.SelectedActor == actor && !titles.IsLoading && Titles(h).Count > 0));
+            Assert.True(h.WaitFor(() => App.ActiveChildVM == titles && titles.ShowActorAvatar && titles.SelectedActor == actor && !titles.IsLoading && Titles(h).Count > 0 && Titles(h).Count == App.CurrentMovies.Count));
             h.Settle();
             Assert.Equal(0, Main(h).SelectedTabIndex);
             Assert.True(titles.IsFilterApplied);
