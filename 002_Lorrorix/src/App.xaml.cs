@@ -449,6 +449,7 @@ namespace Lorrorix
                 BlobCache.EnsureInitialized();
                 base.OnResume();
 
+                Connectivity.ConnectivityChanged -= HandleConnectivityChanged;
                 Connectivity.ConnectivityChanged += HandleConnectivityChanged;
             }
             catch (Exception ex)
@@ -655,7 +656,7 @@ namespace Lorrorix
 
                 var existingDict = list?.FirstOrDefault(d => (d.GetType().FullName?.Contains("language", StringComparison.OrdinalIgnoreCase) ?? false) || d.Source?.OriginalString?.Contains("language", StringComparison.OrdinalIgnoreCase) == true);
 
-                if (existingDict != null)
+                if (existingDict != null && resources != null)
                 {
                     Current.Resources.MergedDictionaries.Remove(existingDict);
 
@@ -671,6 +672,7 @@ namespace Lorrorix
             }
             catch (Exception ex)
             {
+                LogError($"SelectCulture: {ex.Message}", ex);
             }
         }
 
@@ -738,6 +740,7 @@ namespace Lorrorix
             }
             catch (Exception ex)
             {
+                LogError($"InitiateApp: {ex.Message}", ex);
             }
         }
 

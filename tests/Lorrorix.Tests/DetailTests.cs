@@ -192,6 +192,16 @@ namespace Lorrorix.Tests
             Swipe(host, "prev");
             Assert.True(host.WaitFor(() => vm.SelectedTitle.Movie.Title != last && vm.HasNextMovie && !vm.HasPrevMovie));
             Assert.Equal(2, vm.Titles.Count);
+
+            // A title missing from the shared list has no neighbours.
+            host.Back();
+            Assert.True(host.WaitFor(() => host.ShownPage() is MainPage));
+            host.Settle();
+            host.Loop.Invoke(() => App.CurrentMovies.RemoveAt(1));
+            vm = Open(host, last);
+            host.Settle();
+            Assert.False(vm.HasNextMovie || vm.HasPrevMovie);
+            Assert.Single(vm.Titles);
         }
 
         [Fact]

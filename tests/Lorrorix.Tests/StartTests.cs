@@ -1,4 +1,5 @@
 using System.Linq;
+using Lorrorix.Converters;
 using Lorrorix.ViewModels;
 using Lorrorix.Views;
 using Xamarin.Forms;
@@ -25,6 +26,11 @@ namespace Lorrorix.Tests
             Assert.Equal(Enumerable.Range(1, 8).Select(n => n * 7), titles.Movies.Select((m, i) => (m, i)).Where(x => x.m.IsAd).Select(x => x.i));
             Assert.Contains("No titles are found.", (string)Application.Current.Resources["NoTitlesFoundMessage"]);
             Assert.Contains("movie", host.Text());
+
+            // A language without a dictionary keeps the one in use; the inverse converter inverts both ways.
+            host.Loop.Invoke(() => App.SelectCulture("DE"));
+            Assert.Contains("No titles are found.", host.Loop.Invoke(() => (string)Application.Current.Resources["NoTitlesFoundMessage"]));
+            Assert.Equal(false, new BooleanInverseConverter().ConvertBack(true, typeof(bool), null, null));
         }
     }
 }

@@ -75,7 +75,12 @@ namespace Lorrorix.Tests
             using var h = Start();
             var vm = Vm<TitlesViewModel>(h, "TitlesView");
             App.RefreshActorsList = false;
-            Do(h, "tap", "# <western>");
+            // The categories stay disabled until the last of the category's titles is added.
+            Assert.Null(Commands.Execute(h, $"tap {Regex.Match(h.Text(), @"\[(\d+)\] <western>").Groups[1].Value}"));
+            var end = Environment.TickCount64 + 15000;
+            while (h.Loop.Invoke(() => vm.CurrentCategory != "western" || vm.Movies.Count(m => !m.IsAd) is 0 or >= 24) && Environment.TickCount64 < end)
+                System.Threading.Thread.Sleep(1);
+            Assert.True(h.Loop.Invoke(() => vm.IsLoading));
             Assert.True(h.WaitFor(() => vm.CurrentCategory == "western" && Titles(h).Count == 24 && !vm.IsLoading));
             Assert.Equal("western", App.SelectedCategory);
             Assert.True(App.RefreshActorsList);

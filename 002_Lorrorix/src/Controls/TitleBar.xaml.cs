@@ -11,7 +11,7 @@ namespace Lorrorix.Controls
         /// margin 8,2,0,0.
         /// </summary>
         public static readonly BindableProperty ShowBackButtonProperty = BindableProperty.Create(nameof(ShowBackButton), typeof(bool), typeof(TitleBar), true, BindingMode.TwoWay);
-        public static readonly BindableProperty TextTitleColorProperty = BindableProperty.Create(nameof(TextTitleColor), typeof(Color), typeof(CustomEntry), Color.White, BindingMode.TwoWay);
+        public static readonly BindableProperty TextTitleColorProperty = BindableProperty.Create(nameof(TextTitleColor), typeof(Color), typeof(TitleBar), Color.White, BindingMode.TwoWay);
 
         public TitleBar()
 		{

@@ -20,11 +20,11 @@ namespace Lorrorix.Converters
         }
 
         /// <summary>
-        /// Passes the value through unchanged rather than inverting it back.
+        /// Inverts the value back, as Convert does.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return value;
+            return Convert(value, targetType, parameter, culture);
         }
     }
 }

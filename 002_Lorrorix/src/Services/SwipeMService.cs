@@ -149,7 +149,7 @@ namespace Lorrorix.Services
                     App.SwipeBaseUrl = await _cacheSecure.GetSetting("Url");
 
                 // Pages are fixed at 50 items and restricted to streamable titles.
-                var urlPath = $"{App.SwipeBaseUrl}/swm/movie/page-list?page=" + page + "&size=50&can_stream=true&category=" + category + "&keyword=&genre=&country=&actor=";
+                var urlPath = $"{App.SwipeBaseUrl}/swm/movie/page-list?page=" + page + "&size=50&can_stream=true&category=" + category + "&keyword=&genre=&country=&actor=&person_id=" + personId;
 
                 var json = await _client.GetStringAsync(urlPath);
                 var result = JsonConvert.DeserializeObject<SwipeMMovieListResponse>(json);
@@ -170,9 +170,9 @@ namespace Lorrorix.Services
             {
                 // A person filter overrides the category, which is sent empty.
                 category = !string.IsNullOrWhiteSpace(personId)? string.Empty : category;
-                // Only the keyword is escaped, so the other values are put into the query as
-                // given.
-                var urlPath = $"{App.SwipeBaseUrl}/swm/movie/search?page=" + page + "&size=50&can_stream=true&category=" + category + "&keyword=" + Uri.EscapeDataString(search ?? string.Empty) + "&genre=" + genre + "&country=" + country + "&actor=" + actor + $"&person_id={personId}";
+                // The keyword, genre, country and actor are escaped; the other values are put into
+                // the query as given.
+                var urlPath = $"{App.SwipeBaseUrl}/swm/movie/search?page=" + page + "&size=50&can_stream=true&category=" + category + "&keyword=" + Uri.EscapeDataString(search ?? string.Empty) + "&genre=" + Uri.EscapeDataString(genre ?? string.Empty) + "&country=" + Uri.EscapeDataString(country ?? string.Empty) + "&actor=" + Uri.EscapeDataString(actor ?? string.Empty) + $"&person_id={personId}";
 
                 if (topRated)
                     urlPath += $"&top_rated=true";
@@ -230,8 +230,8 @@ namespace Lorrorix.Services
                 var extension = System.IO.Path.GetExtension(urlPathSub);
 
                 // Unlike OpenSubtitleService, movieTitle is used unchanged, so any extension it
-                // carries stays in the file name.
-                var fileSrt = System.IO.Path.Combine(folderPath, $"{movieTitle}{language}{extension}");
+                // carries stays in the file name; only its last segment is kept, inside folderPath.
+                var fileSrt = System.IO.Path.Combine(folderPath, System.IO.Path.GetFileName($"{movieTitle}{language}{extension}"));
                 System.IO.Stream fileStream = null;
 
                 // A failed subtitle fetch returns null without reaching the logging catch below.

@@ -146,10 +146,11 @@ namespace Lorrorix.ViewModels
                 IsRefreshEnabled = false;
                 Title = GetResource("Actors");
 
-                // Subscribes Refresh on each return not preceded by OnNavigatedTo, so repeated
-                // returns can attach it more than once.
+                // Subscribes Refresh on each return not preceded by OnNavigatedTo, replacing the
+                // handler an earlier return attached.
                 if (!fromNavigatedTo)
                 {
+                    RefreshClicked -= Refresh;
                     RefreshClicked += Refresh;
                 }
 
@@ -241,15 +242,15 @@ namespace Lorrorix.ViewModels
         {
             string token = null;
 
+            // A full reload already in progress wins; load-more calls bypass this so they
+            // don't depend on IsLoading. It returns before the finally that clears IsLoading.
+            if (isLoadMore == false && IsLoading)
+            {
+                return;
+            }
+
             try
             {
-                // A full reload already in progress wins; load-more calls bypass this so they
-                // don't depend on IsLoading.
-                if (isLoadMore == false && IsLoading)
-                {
-                    return;
-                }
-
                 if (isLoadMore == false)
                 {
                     IsLoading = true;

@@ -230,7 +230,7 @@ namespace Lorrorix.ViewModels
             {
                 // Uses the same newest-first order as the first load, so the indexes used below
                 // match what the page shows.
-                var favorites = (await _cacheSecure.GetList<MovieFavouriteModel>("Favorites")).OrderByDescending(d => d.CreatedOn).Select(f => f.Movie).ToList();
+                var favorites = (await _cacheSecure.GetList<MovieFavouriteModel>("Favorites"))?.OrderByDescending(d => d.CreatedOn).Select(f => f.Movie).ToList() ?? new List<MovieDataModel>();
                 if (favorites != null)
                 {
                     App.CurrentMovies = favorites.ToList();

@@ -202,6 +202,7 @@ namespace Lorrorix.ViewModels
 				App.ActiveVM = this;
 
 				//Changes Title 
+				_eventAggregator.GetEvent<ChangeTitleEvent>().Unsubscribe(ChangeTitle);
 				_eventAggregator.GetEvent<ChangeTitleEvent>().Subscribe(ChangeTitle);
 
 				_eventAggregator.GetEvent<Events.ShowInterstitialAdEvent>()?.Subscribe(ShowInterstitialAd);
@@ -255,6 +256,7 @@ namespace Lorrorix.ViewModels
 					}
 				}
 
+				RootNavigationRequested -= RootNavigationFromBaseVMRequested;
 				RootNavigationRequested += RootNavigationFromBaseVMRequested;
 			}
 			catch (Exception ex)
@@ -383,8 +385,8 @@ namespace Lorrorix.ViewModels
 						bool ignoreStackInsertation = (Parameters != null && Parameters.ContainsKey("IgnoreStackInsertation")) || e.IgnoreStackInsertation;
 						if (Enum.TryParse(e.PageName, out BottomAction valid))
 						{
-							SelectedTabIndex = (int)valid;
 							ActiveAction = valid;
+							SelectedTabIndex = (int)valid;
 
 							if (e.Parameters == null)
 							{
@@ -427,7 +429,7 @@ namespace Lorrorix.ViewModels
 				else if (!CurrChildViewName.Equals("TitlesView") || navStack.Any())
 				{
 					Parameters = lastNav.Value;
-					NavigateToInternalView(lastNav.Key);
+					NavigateToInternalView(lastNav.Key, false, lastNav.Value);
 				}
 			}
 			catch (Exception ex)

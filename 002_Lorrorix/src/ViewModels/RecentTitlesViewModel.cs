@@ -134,9 +134,9 @@ namespace Lorrorix.ViewModels
                 {
                 });
 
-                // Not awaited; SyncRecents logs its own exceptions. The finally below reads
-                // Movies.Count as it stands when this call first yields.
-                _ = SyncRecents();
+                // SyncRecents logs its own exceptions. The finally below reads Movies.Count once
+                // the list is synced.
+                await SyncRecents();
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace Lorrorix.ViewModels
             try
             {
                 List<MovieDataModel> recents = (await _cacheSecure.GetList<MovieDataModel>("Recent Titles"))
-                    .OrderByDescending(d => d.RecentCreatedOn).ToList();
+                    ?.OrderByDescending(d => d.RecentCreatedOn).ToList() ?? new List<MovieDataModel>();
 
                 if (recents != null)
                 {
@@ -240,11 +240,21 @@ namespace Lorrorix.ViewModels
                                 Movies.Insert(transferIndex, transfer);
                             }
                         }
+                        else
+                        {
+                            // A title watched again moves up to its place in the cache order.
+                            var shownIndex = Movies.IndexOf(Movies.First(f => f.Id == id));
+                            if (shownIndex != recentIds.IndexOf(id))
+                            {
+                                shouldScroll = true;
+                                Movies.Move(shownIndex, recentIds.IndexOf(id));
+                            }
+                        }
                     }
                 }
 
                 // Scroll to the top only when a title was inserted inside the list (not appended)
-                // and at least 3 items are shown.
+                // or moved, and at least 3 items are shown.
                 if (shouldScroll && Movies.Count >= 3)
                 {
                     _eventAggregator.GetEvent<ScrollToTopEvent>()?.Publish();
@@ -278,6 +288,7 @@ namespace Lorrorix.ViewModels
                 if (movie != null && recents.Remove(movie))
                 {
                     Movies.Remove(model);
+                    IsEmptyViewVisible = Movies.Count == 0;
 
                     await _cacheSecure.Invalidate("Recent Titles");
                     await _cacheSecure.InsertObject("Recent Titles", recents);

@@ -32,7 +32,7 @@ namespace Lorrorix.ViewModels
         private bool _hasNextMovie;
         string language = string.Empty;
 
-        private bool isTrailerValidationInProgress;
+        private int trailerValidationsInProgress;
 
         private readonly IApipService _apipService;
         private readonly ISecureBlobCache _cacheSecure;
@@ -44,10 +44,9 @@ namespace Lorrorix.ViewModels
             get => _selectedTitle;
             set
             {
-                // Equality is decided by the movie title, not by reference, so switching to a
-                // different model whose movie has the same title is ignored and raises no change
-                // notification.
-                if (_selectedTitle?.Movie?.Title == value?.Movie?.Title)
+                // Equality is decided by the movie's Id, so a model of the same movie is ignored and
+                // raises no change notification.
+                if (_selectedTitle?.Movie?.Id == value?.Movie?.Id)
                     return;
 
                 SetProperty(ref _selectedTitle, value);
@@ -385,18 +384,17 @@ namespace Lorrorix.ViewModels
                 bool hasLoadedNextMovie = index < Titles.Count() - 1;
 
                 // The position comes from App.CurrentMovies, not from Titles. If the selected
-                // movie is not in that list, the index is -1, and HasNextMovie can be true while
-                // HasPrevMovie is false.
+                // movie is not in that list, the index is -1 and it has no neighbours.
                 MovieDataModel movie = App.CurrentMovies.FirstOrDefault(m => m.Id == SelectedTitle.Movie.Id);
                 index = App.CurrentMovies.IndexOf(movie);
 
                 HasPrevMovie = index > 0;
-                HasNextMovie = index < App.CurrentMovies.Count() - 1;
+                HasNextMovie = index >= 0 && index < App.CurrentMovies.Count() - 1;
 
                 // A load-more request fires when exactly 8 titles remain from the selected one to
                 // the end of the shared list. For example, with 20 movies it fires only at index
                 // 12, so it is not raised again at every later swipe.
-                if ((App.CurrentMovies.Count() - index) == 8)
+                if (index >= 0 && (App.CurrentMovies.Count() - index) == 8)
                 {
                     _eventAggregator.GetEvent<LoadMoreDataEvent>()?.Publish();
                 }
@@ -446,7 +444,7 @@ namespace Lorrorix.ViewModels
                 {
                     await Task.Delay(10);
                 }
-                while (isTrailerValidationInProgress);
+                while (trailerValidationsInProgress > 0);
 
                 // if video not available in youtube, show toast error message and exit
                 if (SelectedTitle.CanPlayTrailer is false)
@@ -539,9 +537,9 @@ namespace Lorrorix.ViewModels
 
             try
             {
-                // The flag is set only after the URL passes the blank check, so a blank URL never
-                // makes PlayTrailer wait.
-                isTrailerValidationInProgress = true;
+                // The count goes up only after the URL passes the blank check, so a blank URL never
+                // makes PlayTrailer wait; the neighbours' checks count too.
+                trailerValidationsInProgress++;
 
                 using HttpClient client = new();
                 HttpResponseMessage response = await client.GetAsync(url);
@@ -563,7 +561,7 @@ namespace Lorrorix.ViewModels
             }
             finally
             {
-                isTrailerValidationInProgress = false;
+                trailerValidationsInProgress--;
             }
         }
     }

@@ -180,10 +180,10 @@ namespace Lorrorix.ViewModels {
             SelectCategoryCommand = new DelegateCommand<string>(ToggleCategory);
             ShowFiltersCriteriaCommand = new DelegateCommand(GoToTitleFilterPage);
             // Paging can run only while more titles remain and no page load is in progress.
-            // ObservesCanExecute re-queries this whenever HasLoadedPageTitles changes.
+            // ObservesProperty re-queries this whenever HasLoadedPageTitles changes.
             LoadMoreTitlesCommand = new DelegateCommand(LoadMoreBackground, () => {
-                return hasMoreTitles;
-            }).ObservesCanExecute(() => HasLoadedPageTitles);
+                return hasMoreTitles && HasLoadedPageTitles;
+            }).ObservesProperty(() => HasLoadedPageTitles);
             GoToTitleDetailCommand = new DelegateCommand<MovieDataModel>(GoToTitleDetail);
             HideActorAvatarCommand = new DelegateCommand(ResetPersonIdSearch);
         }
@@ -404,9 +404,9 @@ namespace Lorrorix.ViewModels {
             if (Movies == null || Movies.Count < 50) {
                 return;
             }
-            // Blocks overlapping scroll-triggered loads. The flag is cleared in the finally block,
-            // so a failed load does not leave paging locked.
-            if (IsLoadingMoreTitles) {
+            // Blocks overlapping scroll-triggered loads, and paging while a first page loads. The
+            // flag is cleared in the finally block, so a failed load does not leave paging locked.
+            if (IsLoadingMoreTitles || IsLoading) {
                 return;
             }
             try {
@@ -433,12 +433,13 @@ namespace Lorrorix.ViewModels {
         }
 
         internal async Task GetDataAsync(int page = 1, bool refreshCurrentCategory = false, bool showTitleCounts = true, bool isLoadMore = false) {
+            // Load-more calls skip the IsLoading guard, so paging can run alongside the flag.
+            // Any other call made while a load is in progress is dropped, before the finally
+            // that clears the flag.
+            if (!isLoadMore && IsLoading) {
+                return;
+            }
             try {
-                // Load-more calls skip the IsLoading guard, so paging can run alongside the flag.
-                // Any other call made while a load is in progress is dropped.
-                if (!isLoadMore && IsLoading) {
-                    return;
-                }
                 if (!isLoadMore) {
                     IsLoading = true;
                 }
@@ -483,8 +484,6 @@ namespace Lorrorix.ViewModels {
 
                 var movies = await _cacheSecure.GetList<MovieFavouriteModel>("Favorites");
                 var ids = movies.Select(p => p.Id).ToList();
-
-                IsLoading = false;
 
                 // Newest first within each fetched page only. Items from earlier pages are not
                 // re-sorted.

@@ -1,4 +1,4 @@
-// Stand-in for Prism.Commands: DelegateCommand and DelegateCommand<T>, with ObservesCanExecute.
+// Stand-in for Prism.Commands: DelegateCommand and DelegateCommand<T>, with ObservesCanExecute and ObservesProperty.
 using System;
 using System.ComponentModel;
 using System.Linq.Expressions;
@@ -38,7 +38,13 @@ namespace Prism.Commands
         public DelegateCommand ObservesCanExecute(Expression<Func<bool>> canExecute)
         {
             _canExecute = canExecute.Compile();
-            if (canExecute.Body is MemberExpression member && member.Expression != null
+            return ObservesProperty(canExecute);
+        }
+
+        // The property's change notification re-queries the condition.
+        public DelegateCommand ObservesProperty<T>(Expression<Func<T>> property)
+        {
+            if (property.Body is MemberExpression member && member.Expression != null
                 && Expression.Lambda(member.Expression).Compile().DynamicInvoke() is INotifyPropertyChanged owner)
             {
                 owner.PropertyChanged += (s, e) =>

@@ -87,14 +87,11 @@ namespace Lorrorix.Droid
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
         }
-        /// <summary>
-        /// async void because the Android override must return void.
-        /// </summary>
-        public override async void OnBackPressed()
+        public override void OnBackPressed()
         {
-            // Without open popups the handler runs the normal Back; otherwise the top popup is
-            // popped.
-            if (Rg.Plugins.Popup.Popup.SendBackPressed(() => { base.OnBackPressed(); })) await PopupNavigation.Instance.PopAsync();
+            // Without open popups the handler runs the normal Back; otherwise the popup library
+            // closes the top popup itself.
+            Rg.Plugins.Popup.Popup.SendBackPressed(() => { base.OnBackPressed(); });
         }
         /// <summary>
         /// True only for Success; any other code or an exception gives false, and an unresolvable
