@@ -17,6 +17,7 @@ namespace RennoTra.Common
 {
     public class AppCommon
     {
+        [ThreadStatic]
         private static bool invalidEmail;
 
         public static bool Compare(byte[] operand1, byte[] operand2)
@@ -376,7 +377,7 @@ namespace RennoTra.Common
                 }
                 else
                 {
-                    methodResult = ((forceCeiling == false) && (valueToRound % inMultipleOf < inMultipleOf / 2)) ? Math.Floor(valueToRound / inMultipleOf) * inMultipleOf : Math.Ceiling(valueToRound / inMultipleOf) * inMultipleOf;
+                    methodResult = ((forceCeiling == false) && ((valueToRound % inMultipleOf + inMultipleOf) % inMultipleOf < inMultipleOf / 2)) ? Math.Floor(valueToRound / inMultipleOf) * inMultipleOf : Math.Ceiling(valueToRound / inMultipleOf) * inMultipleOf;
                 }
             }
             catch (Exception)
@@ -499,12 +500,12 @@ namespace RennoTra.Common
                 {
                     updatedNumb = numb.Substring(0, checkDecimalValue);
                     getDecimalValue = numb.Substring(checkDecimalValue + 1);
-                    if (Convert.ToInt32(getDecimalValue) > 0)
+                    if (Convert.ToDecimal(getDecimalValue) > 0)
                     {
                         decimalValue = TranslateCents(getDecimalValue);
                     }
                 }
-                retVal = string.Format("{0} And {1}", TranslateWholeNumber(updatedNumb).Trim(), decimalValue);
+                retVal = string.Format(decimalValue == "" ? "{0}" : "{0} And {1}", TranslateWholeNumber(updatedNumb).Trim(), decimalValue);
             }
             catch { }
             return retVal;
@@ -674,9 +675,9 @@ namespace RennoTra.Common
                     methodResult = assamblyFile.GetManifestResourceStream(resourceName);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-
+                throw;
             }
             return methodResult;
         }
@@ -772,7 +773,7 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    Array.Sort(array);
+                    array = array.OrderBy(value => value).ToArray();
                     methodResult = array[array.Length - 1];
                 }
             }
@@ -790,7 +791,7 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    Array.Sort(array);
+                    array = array.OrderBy(value => value).ToArray();
                     methodResult = array[array.Length - 1];
                 }
             }
@@ -808,7 +809,7 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    Array.Sort(array);
+                    array = array.OrderBy(value => value).ToArray();
                     methodResult = array[0];
                 }
             }
@@ -826,7 +827,7 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    Array.Sort(array);
+                    array = array.OrderBy(value => value).ToArray();
                     methodResult = array[0];
                 }
             }

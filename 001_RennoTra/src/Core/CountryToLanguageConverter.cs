@@ -4,7 +4,7 @@ namespace RennoTra.Core
     {
         public static string Convert(string iso)
         {
-            switch (iso)
+            switch (iso.ToLower())
             {
                 case "us":
                     return "en";

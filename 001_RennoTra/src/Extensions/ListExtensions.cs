@@ -24,7 +24,7 @@ namespace RennoTra.Extensions
                     Clone(p, ref p2);
                     dest.Add(p2);
                 }
-                catch { }
+                catch { throw; }
 
             }
             

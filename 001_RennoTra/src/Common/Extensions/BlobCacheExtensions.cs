@@ -68,8 +68,8 @@ namespace RennoTra.Common.Extensions
         }
         
         /// <summary>
-        /// Errors are swallowed, so a failed insert after a successful Invalidate leaves the key
-        /// removed.
+        /// Errors reach the caller, so a failed insert after a successful Invalidate, which leaves
+        /// the key removed, is not taken for success.
         /// </summary>
         public static async Task ReAssign<T>(
             this IBlobCache cache,
@@ -83,7 +83,7 @@ namespace RennoTra.Common.Extensions
             }
             catch
             {
-                // ignored
+                throw;
             }
         }
         
@@ -99,7 +99,7 @@ namespace RennoTra.Common.Extensions
             }
             catch
             {
-                // ignored
+                throw;
             }
         }
 
