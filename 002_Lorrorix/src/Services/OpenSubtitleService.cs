@@ -133,7 +133,9 @@ namespace Lorrorix.Services
                         // GetSrtFileFromFolder matches against App.SubtitleLanguage on the next
                         // lookup.
                         var language = $"-{bestSubtitle.Attributes?.Language}";
-                        var extension = Path.GetExtension(response.Link.AbsoluteUri) ?? ".srt";
+                        var extension = Path.GetExtension(response.Link.AbsolutePath);
+                        if (string.IsNullOrEmpty(extension))
+                            extension = ".srt";
                         // The extension is dropped from fileName, so "Movie.mkv" with "en" and
                         // ".srt" becomes "Movie-en.srt".
                         var fileSrt = Path.Combine(folderPath, $"{Path.GetFileNameWithoutExtension(fileName)}{language}{extension}");

@@ -17,7 +17,7 @@ namespace Lorrorix.Services
         {
             try
             {
-                HttpClient netClient = new HttpClient();
+                using HttpClient netClient = new HttpClient();
 
                 // .Result blocks the calling thread until the list arrives.
                 var stream = netClient.GetStreamAsync("https://config.example/env/apilist.txt").Result;
@@ -82,7 +82,7 @@ namespace Lorrorix.Services
         {
             try
             {
-                HttpClient netClient = new HttpClient();
+                using HttpClient netClient = new HttpClient();
 
                 var stream = await netClient.GetStreamAsync("https://config.example/env/apilist.txt");
                 string textList = string.Empty;

@@ -47,6 +47,8 @@ namespace Lorrorix.ViewModels
         private List<MovieDataModel> _recents;
         private bool isSubFetched = false;
         private bool isMediaDurationChanged = false;
+        private bool isDurationHandled = false;
+        private readonly object subtitleLock = new object();
 
         private readonly ISecureBlobCache _cacheSecure;
         private readonly IOpenSubtitleService _subtitleService;
@@ -405,6 +407,12 @@ namespace Lorrorix.ViewModels
                 TotalSeconds = (int)e.Duration / 1000;
                 EndPosition = TimeSpan.FromSeconds(TotalSeconds);
 
+                // Streaming can raise the event again; only the first one resumes, attaches the
+                // subtitle and starts tracking.
+                if (isDurationHandled)
+                    return;
+                isDurationHandled = true;
+
                 string isSoundEnable = await _cacheSecure.GetSetting("EnableSound");
 
                 if (MediaPlayer != null)
@@ -426,10 +434,13 @@ namespace Lorrorix.ViewModels
                     MediaPlayer.Mute = !AppCommon.ToBoolean(isSoundEnable);
 
                     /// if sub is fetched already then add it
-                    if (isSubFetched)
-                        AddSubtitle();
-                    else
-                        isMediaDurationChanged = true;
+                    lock (subtitleLock)
+                    {
+                        if (isSubFetched)
+                            AddSubtitle();
+                        else
+                            isMediaDurationChanged = true;
+                    }
 
                     MediaPlayer.Play();
                 }
@@ -672,10 +683,13 @@ namespace Lorrorix.ViewModels
                             subtitlePath = subtitlePath.Substring(1);
 
                         /// if media duration is not loaded then skip it
-                        if (isMediaDurationChanged)
-                            AddSubtitle();
-                        else
-                            isSubFetched = true;
+                        lock (subtitleLock)
+                        {
+                            if (isMediaDurationChanged)
+                                AddSubtitle();
+                            else
+                                isSubFetched = true;
+                        }
 
                     }
                     catch
@@ -723,10 +737,13 @@ namespace Lorrorix.ViewModels
                     subtitlePath = subtitlePath.Substring(1);
 
                 /// if media duration is not loaded then skip it
-                if (isMediaDurationChanged)
-                    AddSubtitle();
-                else
-                    isSubFetched = true;
+                lock (subtitleLock)
+                {
+                    if (isMediaDurationChanged)
+                        AddSubtitle();
+                    else
+                        isSubFetched = true;
+                }
 
                 return true;
             }
@@ -765,11 +782,11 @@ namespace Lorrorix.ViewModels
             // false.
             Device.StartTimer(new TimeSpan(0, 0, 5), () =>
             {
-                if (IsLoading)
-                    return true;
-
                 if (playbackTrackToken.IsCancellationRequested)
                     return false;
+
+                if (IsLoading)
+                    return true;
 
                 Task.Run(() =>
                 {

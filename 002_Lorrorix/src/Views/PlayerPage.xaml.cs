@@ -22,6 +22,9 @@ namespace Lorrorix.Views
         /// </summary>
         private bool isStopCalled = false;
 
+        private SubscriptionToken resumePlayToken;
+        private SubscriptionToken subControlsToken;
+
         public PlayerPage(IEventAggregator eventAggregator)
         {
             InitializeComponent();
@@ -34,16 +37,17 @@ namespace Lorrorix.Views
             PreparePlayer().ConfigureAwait(false);
 
             _deviceService = DependencyService.Get<Lorrorix.Services.IDeviceService>();
-
-            _eventAggregator.GetEvent<ResumePlaybackEvent>()?.Subscribe(ResumePlay);
-
-            // Uses whichever PlayerView is current when the event fires.
-            _eventAggregator?.GetEvent<ShowSubtitleControlsEvent>()?.Subscribe(() => { player.ShowSubSeekOptions = true; });
         }
 
         protected override void OnAppearing()
         {
             base.OnAppearing();
+
+            // Subscribed only while the page is shown, so pages left behind get no events.
+            resumePlayToken = _eventAggregator.GetEvent<ResumePlaybackEvent>()?.Subscribe(ResumePlay);
+
+            // Uses whichever PlayerView is current when the event fires.
+            subControlsToken = _eventAggregator?.GetEvent<ShowSubtitleControlsEvent>()?.Subscribe(() => { player.ShowSubSeekOptions = true; });
 
             _deviceService.RotateTo(RotationType.Landscape);
             _deviceService.EnterFullScreen();
@@ -60,6 +64,9 @@ namespace Lorrorix.Views
         {
             try
             {
+                _eventAggregator.GetEvent<ResumePlaybackEvent>()?.Unsubscribe(resumePlayToken);
+                _eventAggregator?.GetEvent<ShowSubtitleControlsEvent>()?.Unsubscribe(subControlsToken);
+
                 _deviceService.RotateTo(RotationType.Portrait);
                 _deviceService.ExitFullScreen();
 
