@@ -194,11 +194,19 @@ namespace Lorrorix.Tests
             var own = host.Loop.Invoke(() => vm.Urls.Where(u => !u.IsDefault).ToList());
             Run(host, () => vm.InitiateEndpointEditCommand.Execute(own[0]));
             Assert.True(own[0].CanEdit && !own[1].CanEdit);
+            // hulu.com becomes the source this visit starts from.
+            Run(host, () => { own[1].Data = "hulu.com"; vm.SaveEndpointEditCommand.Execute(own[1]); });
+            Do(host, "tap", "tab clock");
+            Do(host, "tap", "tab settings_cog");
             Run(host, () => { own[0].Data = "nowhere.example"; vm.SaveEndpointEditCommand.Execute(own[0]); });
             Assert.True(host.WaitFor(() => own[0].IsSelected && Get("Url") == null && App.SwipeBaseUrl == null));
 
             Run(host, () => vm.DeleteEndpointCommand.Execute(own[0]));
             Assert.True(host.WaitFor(() => !vm.Urls.Contains(own[0]) && own[1].IsSelected && vm.SelectedUrl == own[1]));
+            Assert.Equal(Lookup, App.SwipeBaseUrl);
+            Do(host, "tap", "tab clock");
+            Assert.False(App.RefreshTitlesList || App.RefreshActorsList);
+            Do(host, "tap", "tab settings_cog");
             Run(host, () => { foreach (var u in vm.Urls.Reverse().ToList()) vm.DeleteEndpointCommand.Execute(u); });
             Assert.Single(host.Loop.Invoke(() => vm.Urls.ToList()));
             Assert.Equal("http://default-catalog.example", App.SwipeBaseUrl);

@@ -25,12 +25,12 @@ namespace Lorrorix.Services
         #region Methods
         public async Task<System.Collections.Generic.List<ChatItemModel>> GetChats()
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             // This sets the protocol for the whole process, not just this client, and is repeated
             // on every call.
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            var response = await this.ExecuteGetBase(client, @"http://203.0.113.10/admin-console/api/chat-users");
+            using var response = await this.ExecuteGetBase(client, @"http://203.0.113.10/admin-console/api/chat-users");
 
             if (response.IsSuccessStatusCode)
             {
@@ -48,14 +48,14 @@ namespace Lorrorix.Services
 
         public async Task<System.Collections.Generic.List<ChatMessageModel>> GetChatHistory(Guid id)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
             // The id is formatted with its default Guid string form, so the path ends in the
             // hyphenated 36-character value.
             var url = string.Format(@"{0}/api/chat-history/{1}", @"http://203.0.113.10/admin-console", id);
 
-            var response = await this.ExecuteGetBase(client, url);
+            using var response = await this.ExecuteGetBase(client, url);
 
             if (response.IsSuccessStatusCode)
             {
@@ -71,10 +71,10 @@ namespace Lorrorix.Services
 
         public async Task<System.Collections.Generic.List<RennoTra.Common.Models.TranslationLanguageModel>> GetTranslationLanguages()
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
-            var response = await this.ExecuteGetBase(client, @"http://203.0.113.10/admin-console/api/translation-languages");
+            using var response = await this.ExecuteGetBase(client, @"http://203.0.113.10/admin-console/api/translation-languages");
 
             if (response.IsSuccessStatusCode)
             {
@@ -90,7 +90,7 @@ namespace Lorrorix.Services
 
         public async Task<bool> DeleteChat(string userId)
         {
-            var client = new HttpClient();
+            using var client = new HttpClient();
             ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
             // userId is appended as given, with no encoding, so a null value leaves the path
@@ -99,7 +99,7 @@ namespace Lorrorix.Services
 
             // The delete is sent through the same GET helper as the reads, so the result is only
             // whether that request returned a success status.
-            var response = await this.ExecuteGetBase(client, url);
+            using var response = await this.ExecuteGetBase(client, url);
 
             return response.IsSuccessStatusCode;
         }

@@ -383,13 +383,12 @@ namespace Lorrorix.ViewModels
                 {
                 });
                 
-                // These two loads are not awaited, so they may still be running when IsLoading is
-                // set back to false below.
-                SetSettings().ConfigureAwait(false);
-                SetUrls().ConfigureAwait(false);
+                // Both loads finish before IsLoading is set back to false below.
+                await SetSettings();
+                await SetUrls();
 
-                // The handler is attached only here, so property changes made before navigation
-                // are not written to the cache.
+                // The handler is attached only here, so the loaded values and property changes made
+                // before navigation are not written to the cache.
                 PropertyChanged += SettingViewModel_PropertyChanged;
             }
             catch (Exception ex1)
@@ -436,6 +435,13 @@ namespace Lorrorix.ViewModels
         /// <param name="parameters">Parameters.</param>
         public override async void OnNavigatedFrom(NavigationParameters parameters)
         {
+            // With no selected entry, or only default entries, the app falls back to the built-in
+            // catalog. A refresh is flagged only if the baseline was something else.
+            if (!Urls.Any(u => u.IsSelected) || !Urls.Any(u => !u.IsDefault))
+            {
+                App.SwipeBaseUrl = "http://default-catalog.example";
+                setRefreshFlag = App.SwipeBaseUrl != currentSelectedUrl;
+            }
             // The flag is set only when the chosen source differs from the baseline. Dropping
             // these cached entries makes genres and country lists load again from the new source.
             if (setRefreshFlag)
@@ -444,13 +450,6 @@ namespace Lorrorix.ViewModels
                 await _cacheSecure.Invalidate("Genres");
                 await _cacheSecure.Invalidate("CountriesMakers");
                 App.SelectedCategory = null;
-            }
-            // With no selected entry, or only default entries, the app falls back to the built-in
-            // catalog. A refresh is flagged only if the baseline was something else.
-            if (!Urls.Any(u => u.IsSelected) || !Urls.Any(u => !u.IsDefault))
-            {
-                App.SwipeBaseUrl = "http://default-catalog.example";
-                setRefreshFlag = App.SwipeBaseUrl != currentSelectedUrl;
             }
 
             // Both list refresh flags follow the same decision, so actors and titles reload
@@ -476,8 +475,8 @@ namespace Lorrorix.ViewModels
                 _doRefresh = false;
                 Languages.Clear();
                 // The cached Languages JSON is unwrapped from its Data field and listed by name.
-                // If the entry cannot be read, the outer catch logs it and the list stays empty.
-                foreach (LanguageModel lang in JsonConvert.DeserializeObject<LanguageResponse>(await _cacheSecure.GetSetting("Languages")).Data.OrderBy(l => l.LanguageName))
+                // If the entry is missing, the list stays empty and the rest still loads.
+                foreach (LanguageModel lang in (JsonConvert.DeserializeObject<LanguageResponse>(await _cacheSecure.GetSetting("Languages") ?? "{}").Data ?? new List<LanguageModel>()).OrderBy(l => l.LanguageName))
                 {
                     Languages.Add(lang);
                 }
@@ -583,7 +582,7 @@ namespace Lorrorix.ViewModels
             {
                 if (SelectedUrl != null)
                 {
-                    string url = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(SelectedUrl.Data) && SelectedUrl.Data.Equals(p.MainUrl, StringComparison.OrdinalIgnoreCase))?.AllowedUrl.Trim('/');
+                    string url = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(SelectedUrl.Data) && SelectedUrl.Data.Trim().Equals(p.MainUrl?.Trim(), StringComparison.OrdinalIgnoreCase))?.AllowedUrl.Trim('/');
                     await _cacheSecure.SaveSetting("Url", url);
                 }
             }
@@ -671,7 +670,7 @@ namespace Lorrorix.ViewModels
                 App.SwipeBaseUrl = url;
                 // Refresh is flagged only when the edited URL differs from the baseline taken on
                 // entry.
-                setRefreshFlag = currentSelectedUrl != obj.Data;
+                setRefreshFlag = !string.Equals(currentSelectedUrl, obj.Data?.Trim(), StringComparison.OrdinalIgnoreCase);
                 await _cacheSecure.SaveSetting("Url", url);
             }
 
@@ -699,7 +698,7 @@ namespace Lorrorix.ViewModels
 
             App.SwipeBaseUrl = url;
             SelectedUrl = model;
-            setRefreshFlag = currentSelectedUrl != model.Data;
+            setRefreshFlag = !string.Equals(currentSelectedUrl, model.Data?.Trim(), StringComparison.OrdinalIgnoreCase);
             await _cacheSecure.SaveSetting("Url", url);
             var urls = JsonConvert.SerializeObject(Urls);
             await _cacheSecure.SaveSetting("Urls", urls);
@@ -716,11 +715,13 @@ namespace Lorrorix.ViewModels
             }
 
             Urls.Remove(t);
-            // Deleting the active source moves the selection to the first non-default entry. If
-            // there is none, the default catalog is used.
+            // Deleting the active source moves the selection, the base URL and the refresh flag to
+            // the first non-default entry. If there is none, the default catalog is used.
             if (t.IsSelected)
             {
                 SelectedUrl = Urls.FirstOrDefault(u => !u.IsDefault);
+                App.SwipeBaseUrl = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(SelectedUrl?.Data) && SelectedUrl.Data.Trim().Equals(p.MainUrl?.Trim(), StringComparison.OrdinalIgnoreCase))?.AllowedUrl?.Trim('/');
+                setRefreshFlag = !string.Equals(currentSelectedUrl, SelectedUrl?.Data?.Trim(), StringComparison.OrdinalIgnoreCase);
             }
 
             if (SelectedUrl == null)
