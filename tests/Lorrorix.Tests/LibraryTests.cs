@@ -53,7 +53,6 @@ namespace Lorrorix.Tests
         {
             Assert.Equal("One Thousand Two Hundred and Thirty Four ", AppCommon.NumberToWords(1234));
             Assert.Equal("Negative Twelve and Five ", AppCommon.NumberToWords(-12.5));
-            Assert.StartsWith("One Hundred Twenty", AppCommon.NumberToGenericWords(125));
             Assert.Equal("One Hundred Twenty Five", AppCommon.NumberToGenericWords(125));
             Assert.Equal("Hello World", AppCommon.ToProperCase("hello world"));
         }
