@@ -675,7 +675,7 @@ namespace RennoTra.Common
                     methodResult = assamblyFile.GetManifestResourceStream(resourceName);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 throw;
             }
@@ -773,7 +773,8 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    array = array.OrderBy(value => value).ToArray();
+                    array = array.ToArray();
+                    Array.Sort(array);
                     methodResult = array[array.Length - 1];
                 }
             }
@@ -791,7 +792,8 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    array = array.OrderBy(value => value).ToArray();
+                    array = array.ToArray();
+                    Array.Sort(array);
                     methodResult = array[array.Length - 1];
                 }
             }
@@ -809,7 +811,8 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    array = array.OrderBy(value => value).ToArray();
+                    array = array.ToArray();
+                    Array.Sort(array);
                     methodResult = array[0];
                 }
             }
@@ -827,7 +830,8 @@ namespace RennoTra.Common
             {
                 if (array != null && array.Length > 0)
                 {
-                    array = array.OrderBy(value => value).ToArray();
+                    array = array.ToArray();
+                    Array.Sort(array);
                     methodResult = array[0];
                 }
             }
