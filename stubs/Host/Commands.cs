@@ -53,14 +53,15 @@ namespace Lorrorix.Host
 
             return host.Loop.Invoke(() =>
             {
+                // As on Android, a disabled element, or a disabled layout around it, takes the tap.
+                if (words[0] == "tap" && !Enabled(target))
+                    return "that element is disabled";
                 switch (words[0], target)
                 {
                     case ("tap", BottomTabItem tab):
                         tab.Tap();
                         return null;
                     case ("tap", Button button):
-                        if (!button.IsEnabled)
-                            return "that button is disabled";
                         ((IButtonController)button).SendClicked();
                         return null;
                     case ("tap", Cell row) when row.Parent is ListView rows:
@@ -96,5 +97,8 @@ namespace Lorrorix.Host
                 return $"cannot {words[0]} element {number}";
             });
         }
+
+        private static bool Enabled(Element element) =>
+            element == null || (element is not VisualElement { IsEnabled: false } && Enabled(element.Parent));
     }
 }

@@ -19,7 +19,7 @@ namespace Lorrorix.Tests
         private static AppHost StartOnTitles()
         {
             var host = AppRun.Start();
-            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count(m => !m.IsAd) == 50));
+            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count(m => !m.IsAd) == 50 && !vm.IsLoading));
             return host;
         }
 

@@ -26,7 +26,7 @@ namespace Lorrorix.Tests
             App.ActiveChildVM = null;
             Environment.SetEnvironmentVariable("OPENSUBTITLES_URL", openSubtitles ? AppRun.Server + "/opensubtitles" : "http://127.0.0.1:9");
             var host = AppRun.Start();
-            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0));
+            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0 && !vm.IsLoading));
             if (category != null)
             {
                 host.Loop.Invoke(() => ((TitlesViewModel)App.ActiveChildVM).SelectCategoryCommand.Execute(category));

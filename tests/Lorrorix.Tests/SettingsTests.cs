@@ -62,7 +62,7 @@ namespace Lorrorix.Tests
 
         private static SettingsViewModel Settings(AppHost host)
         {
-            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0));
+            Assert.True(host.WaitFor(() => App.ActiveChildVM is TitlesViewModel vm && vm.Movies.Count > 0 && !vm.IsLoading));
             host.Settle();
             Do(host, "tap", "tab settings_cog");
             Assert.True(host.WaitFor(() => App.ActiveChildVM is SettingsViewModel vm && vm.Urls.Count > 0 && vm.Languages.Count > 0));
