@@ -20,8 +20,7 @@ namespace RennoTra.Common.Extensions
             String retVal = string.Empty;
             try
             {
-                DateTime dOld = Convert.ToDateTime(date);
-                TimeSpan tsSpan = DateTime.Now.Subtract(dOld);
+                TimeSpan tsSpan = DateTime.Now.Subtract(date);
 
                 if (tsSpan <= TimeSpan.FromSeconds(60))
                     retVal = "just now";
