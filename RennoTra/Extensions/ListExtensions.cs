@@ -15,14 +15,14 @@ namespace RennoTra.Extensions
             }
             if (dest == null)
                 dest = new List<T2>();
-            foreach (var p in source)
+            foreach (var sourceItem in source)
             {
 
                 try
                 {
-                    var p2 = (T2)Activator.CreateInstance(typeof(T2));
-                    Clone(p, ref p2);
-                    dest.Add(p2);
+                    var destItem = (T2)Activator.CreateInstance(typeof(T2));
+                    Clone(sourceItem, ref destItem);
+                    dest.Add(destItem);
                 }
                 catch { throw; }
 
