@@ -753,8 +753,7 @@ namespace RennoTra.Common
                                     }
                                 }
                             }
-                            T newData = (T)obj;
-                            lst.Add(newData);
+                            lst.Add((T)obj);
                         }
                     }
                 }
@@ -1041,9 +1040,9 @@ namespace RennoTra.Common
         /// <param name="inputString">The string to be hashed</param>
         public static string HashSHA256Stream(string inputString)
         {
-            var hashValue = System.Security.Cryptography.SHA256.Create();
-            byte[] stringValue = System.Text.Encoding.UTF8.GetBytes(inputString);
-            return GetStringFromHash(hashValue.ComputeHash(stringValue));
+            var hashAlgorithm = System.Security.Cryptography.SHA256.Create();
+            byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(inputString);
+            return GetStringFromHash(hashAlgorithm.ComputeHash(inputBytes));
         }
 
         /// <summary>
@@ -1052,9 +1051,9 @@ namespace RennoTra.Common
         /// <param name="inputString">The string to be hashed</param>
         public static string HashSHA1Stream(string inputString)
         {
-            var hashValue = System.Security.Cryptography.SHA1.Create();
-            byte[] stringValue = System.Text.Encoding.UTF8.GetBytes(inputString);
-            return GetStringFromHash(hashValue.ComputeHash(stringValue));
+            var hashAlgorithm = System.Security.Cryptography.SHA1.Create();
+            byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(inputString);
+            return GetStringFromHash(hashAlgorithm.ComputeHash(inputBytes));
         }
 
         public static List<SelectableDto> GetLanguageRegions(params string[] ignoredCodes)
@@ -1106,11 +1105,11 @@ namespace RennoTra.Common
 
         private static string DomainMapper(Match match)
         {
-            IdnMapping getIdnMapping = new IdnMapping();
+            IdnMapping idnMapping = new IdnMapping();
             string domainName = match.Groups[2].Value;
             try
             {
-                domainName = getIdnMapping.GetAscii(domainName);
+                domainName = idnMapping.GetAscii(domainName);
             }
             catch (ArgumentException)
             {
