@@ -21,7 +21,7 @@ namespace RennoTra.Common.Extensions
         /// re-added, so a reconnect does not double-publish events. The method names here must
         /// match the ChatEventType constants and the server.
         /// </summary>
-        public static void AttachChatEvents(this HubConnection connection, IEventAggregator eventAggregator)
+        public static void AttachChatEvents(this HubConnection connection, IEventAggregator _event)
         {
             //Eliminar subscripciones previas
             connection.Remove("ReceiveUserLogin");
@@ -36,9 +36,9 @@ namespace RennoTra.Common.Extensions
             connection.Remove("ReceiveOnlineAdmin");
 
             //Suscribir nuevas
-            connection.On<object>("ReceiveUserLogin", response => OnUserLoginReceived(response, eventAggregator));
-            connection.On<object>("ReceiveUserLoginStatus", response => OnUserLoginStatusReceived(response, eventAggregator));
-            connection.On<Guid>("ReceiveGroupId", (groupId) => eventAggregator.GetEvent<ReceivedGroupIdEvent>()?.Publish(groupId));
+            connection.On<object>("ReceiveUserLogin", response => OnUserLoginReceived(response, _event));
+            connection.On<object>("ReceiveUserLoginStatus", response => OnUserLoginStatusReceived(response, _event));
+            connection.On<Guid>("ReceiveGroupId", (groupId) => _event.GetEvent<ReceivedGroupIdEvent>()?.Publish(groupId));
             // The payload arrives as an untyped object, so it is serialized back to JSON and read
             // with Newtonsoft into the model; if that throws, a direct cast is tried, which may
             // leave null.
@@ -54,16 +54,16 @@ namespace RennoTra.Common.Extensions
                     tmpResponse = response as ChatAdminUserLoginResponseModel;
                  
                 }
-                eventAggregator.GetEvent<ReceivedAdminEvent>()?.Publish(tmpResponse);
+                _event.GetEvent<ReceivedAdminEvent>()?.Publish(tmpResponse);
             });
             // Only the user id is forwarded; the name argument is required by the hub signature
             // but ignored.
-            connection.On<Guid, string>("SetAdminLogin", (userId, userName) => eventAggregator.GetEvent<ReceivedAdminLoginEvent>()?.Publish(userId));
-            connection.On<object>("ReceiveMessage", (response) => OnMessageReceived(response, eventAggregator));
-            connection.On<object>("ReceiveDeleteMessage", response => OnMessageDeletedReceived(response, eventAggregator));
-            connection.On<List<ChatMessageModel>>("ReceiveHistories", (responses) => eventAggregator.GetEvent<ReceivedMessageHistoryEvent>()?.Publish(responses));
-            connection.On<List<ChatUserStatusModel>>("ReceiveOnlineUsers", (users) => eventAggregator.GetEvent<ReceivedOnlineUsersEvent>()?.Publish(users));
-            connection.On<bool>("ReceiveOnlineAdmin", (status) => OnAdminOnline(status, eventAggregator));
+            connection.On<Guid, string>("SetAdminLogin", (userId, userName) => _event.GetEvent<ReceivedAdminLoginEvent>()?.Publish(userId));
+            connection.On<object>("ReceiveMessage", (response) => OnMessageReceived(response, _event));
+            connection.On<object>("ReceiveDeleteMessage", response => OnMessageDeletedReceived(response, _event));
+            connection.On<List<ChatMessageModel>>("ReceiveHistories", (responses) => _event.GetEvent<ReceivedMessageHistoryEvent>()?.Publish(responses));
+            connection.On<List<ChatUserStatusModel>>("ReceiveOnlineUsers", (users) => _event.GetEvent<ReceivedOnlineUsersEvent>()?.Publish(users));
+            connection.On<bool>("ReceiveOnlineAdmin", (status) => OnAdminOnline(status, _event));
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace RennoTra.Common.Extensions
         /// null. Other failures are written to the console and swallowed so the hub callback never
         /// throws.
         /// </summary>
-        private static void OnMessageReceived(object response, IEventAggregator eventAggregator)
+        private static void OnMessageReceived(object response, IEventAggregator _event)
         {
             try
             {
@@ -85,7 +85,7 @@ namespace RennoTra.Common.Extensions
 
                     tmpResponse = response as ChatMessageModel;
                 }
-                eventAggregator?.GetEvent<ReceivedMessageEvent>()?.Publish(tmpResponse);
+                _event?.GetEvent<ReceivedMessageEvent>()?.Publish(tmpResponse);
             }
             catch (Exception e)
             {
@@ -95,7 +95,7 @@ namespace RennoTra.Common.Extensions
         /// <summary>
         /// Same untyped-to-model conversion as messages; a failed conversion publishes null.
         /// </summary>
-        private static void OnUserLoginReceived(object response, IEventAggregator eventAggregator)
+        private static void OnUserLoginReceived(object response, IEventAggregator _event)
         {
             try
             {
@@ -108,7 +108,7 @@ namespace RennoTra.Common.Extensions
                 {
                     tmpResponse = response as ChatItemModel;
                 }
-                eventAggregator.GetEvent<ReceivedUserLoginEvent>()?.Publish(tmpResponse);
+                _event.GetEvent<ReceivedUserLoginEvent>()?.Publish(tmpResponse);
             }
             catch (Exception e)
             {
@@ -118,7 +118,7 @@ namespace RennoTra.Common.Extensions
         /// <summary>
         /// Same conversion pattern; a failed conversion publishes null.
         /// </summary>
-        private static void OnUserLoginStatusReceived(object response, IEventAggregator eventAggregator)
+        private static void OnUserLoginStatusReceived(object response, IEventAggregator _event)
         {
             try
             {
@@ -131,7 +131,7 @@ namespace RennoTra.Common.Extensions
                 {
                     tmpResponse = response as ChatUserStatusModel;
                 }
-                eventAggregator.GetEvent<ReceivedUserStatusEvent>()?.Publish(tmpResponse);
+                _event.GetEvent<ReceivedUserStatusEvent>()?.Publish(tmpResponse);
             }
             catch (Exception e)
             {
@@ -145,12 +145,12 @@ namespace RennoTra.Common.Extensions
         /// stripped before parsing. A non-Guid value throws inside the try and nothing is
         /// published.
         /// </summary>
-        private static void OnMessageDeletedReceived(object chatId, IEventAggregator eventAggregator)
+        private static void OnMessageDeletedReceived(object chatId, IEventAggregator _event)
         {
             try
             {
                 var chatIdStr = JsonSerializer.Serialize(chatId).Replace("\"", string.Empty);
-                eventAggregator.GetEvent<ReceivedMessageDeleteEvent>()?.Publish(new Guid(chatIdStr));
+                _event.GetEvent<ReceivedMessageDeleteEvent>()?.Publish(new Guid(chatIdStr));
             }
             catch (Exception e)
             {
@@ -161,12 +161,12 @@ namespace RennoTra.Common.Extensions
         /// <summary>
         /// Wrapped in try so a subscriber exception is logged, not raised into the hub.
         /// </summary>
-        private static void OnAdminOnline(bool status, IEventAggregator eventAggregator)
+        private static void OnAdminOnline(bool status, IEventAggregator _event)
         {
             try
             {
 
-                eventAggregator.GetEvent<ReceivedAdminOnlineEvent>()?.Publish(status);
+                _event.GetEvent<ReceivedAdminOnlineEvent>()?.Publish(status);
             }
             catch (Exception e)
             {
