@@ -1,4 +1,4 @@
-// Stand-in for MainActivity (003_Lorrorix): initialises Xamarin.Forms and the device services on this
+// Stand-in for MainActivity (Lorrorix.Droid): initialises Xamarin.Forms and the device services on this
 // machine, makes the App and starts it, and does what the platform does for pages: Appearing and
 // Disappearing as they are shown and covered, and the back button.
 using System;
