@@ -51,8 +51,8 @@ namespace Lorrorix.Droid
         protected override void OnCreate(Bundle savedInstanceState)
         {
             Instance = this;
-            // 2 forces night mode whatever the system setting is.
-            AppCompatDelegate.DefaultNightMode = 2;          
+            // Forces night mode whatever the system setting is.
+            AppCompatDelegate.DefaultNightMode = AppCompatDelegate.ModeNightYes;          
 
             // Theme and layout resources must be set before base.OnCreate, which reads them.
             SetTheme(Resource.Style.MainTheme);
