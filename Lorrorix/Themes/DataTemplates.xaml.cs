@@ -16,7 +16,7 @@ namespace Lorrorix.Themes
         {
             InitializeComponent();
 
-            this["TitleSkeletonDataTemplate"] = new DataTemplate(() => new fa { parentValues = new object[] { this }, root = this }.LoadDataTemplate());
+            this["TitleSkeletonDataTemplate"] = new DataTemplate(() => new TitleSkeletonTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate());
             this["TitleViewDataTemplate"] = CreateCatalogListMovieDataTemplate();
             this["TitleViewDataTemplateNoAds"] = this["MovieTemplate"];
             this["ActorViewDataTemplate"] = new DataTemplate(LoadActorTemplate);

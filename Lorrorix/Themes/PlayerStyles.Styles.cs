@@ -143,7 +143,7 @@ namespace Lorrorix.Themes
             aspectRatioButtonStyle.Setters.Add(new Setter { Property = Button.TextProperty, Value = "\uEA10" });
             Add("AspectRatioButtonStyle1", aspectRatioButtonStyle);
 
-            Add("PlaybackControlsTemplate", new ControlTemplate(() => new fi { parentValues = new object[] { this } }.LoadDataTemplate()));
+            Add("PlaybackControlsTemplate", new ControlTemplate(() => new PlaybackControlsTemplate { parentValues = new object[] { this } }.LoadDataTemplate()));
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using Xamarin.Forms.Internals;
 namespace Lorrorix.Themes {
     public partial class PlayerStyles : ResourceDictionary {
 
-        private sealed partial class fi {
+        private sealed partial class PlaybackControlsTemplate {
             internal object[] parentValues;
 
             /// <summary>

@@ -63,7 +63,7 @@ namespace Lorrorix.Themes
                 };
                 movieImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, "WideThumbnailImage");
 
-                var glassImage = new Label
+                var imdbScoreLabel = new Label
                 {
                     BackgroundColor = (Color)Application.Current.Resources["Yellow100Accent"],
                     FontFamily = (string)Application.Current.Resources["QuicksandBold"],
@@ -82,8 +82,8 @@ namespace Lorrorix.Themes
                 };
                 // Children of a single-cell grid stack in the order they are added, so this badge
                 // is drawn over the image and the progress bar over both.
-                glassImage.SetBinding(Label.TextProperty, "ImdbScoreF");
-                glassImage.SetBinding(VisualElement.OpacityProperty, "MovieRatingOpacity");
+                imdbScoreLabel.SetBinding(Label.TextProperty, "ImdbScoreF");
+                imdbScoreLabel.SetBinding(VisualElement.OpacityProperty, "MovieRatingOpacity");
 
                 var titleProgressBar = new ProgressBar
                 {
@@ -98,7 +98,7 @@ namespace Lorrorix.Themes
                 titleProgressBar.SetBinding(VisualElement.IsVisibleProperty, "HasPlayProgress");
 
                 innerGrid.Children.Add(movieImage);
-                innerGrid.Children.Add(glassImage);
+                innerGrid.Children.Add(imdbScoreLabel);
                 innerGrid.Children.Add(titleProgressBar);
 
                 outerGrid.Children.Add(innerGrid);
@@ -138,7 +138,7 @@ namespace Lorrorix.Themes
                     VerticalOptions = LayoutOptions.Center
                 };
 
-                var titleTextExtraStack = new Grid
+                var removeFromRecentButton = new Grid
                 {
                     Padding = new Thickness(0, 8),
                     HorizontalOptions = LayoutOptions.End,
@@ -151,13 +151,13 @@ namespace Lorrorix.Themes
                         new RoundEffect(){ CornerRadius = 4}
                     }
                 };
-                titleTextExtraStack.SetValue(XamEffects.TouchEffect.ColorProperty, (Color)Application.Current.Resources["TranslucidWhite3"]);
-                titleTextExtraStack.SetBinding(XamEffects.Commands.TapProperty, new Binding("BindingContext.RemoveFromRecentCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
-                titleTextExtraStack.SetBinding(XamEffects.Commands.TapParameterProperty, ".");
+                removeFromRecentButton.SetValue(XamEffects.TouchEffect.ColorProperty, (Color)Application.Current.Resources["TranslucidWhite3"]);
+                removeFromRecentButton.SetBinding(XamEffects.Commands.TapProperty, new Binding("BindingContext.RemoveFromRecentCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
+                removeFromRecentButton.SetBinding(XamEffects.Commands.TapParameterProperty, ".");
                 // The remove and favourite buttons are bound to the same page flag, the favourite
                 // one through an inverse converter, so exactly one of them is visible: remove on
                 // the recent-titles view, favourite on every other view.
-                titleTextExtraStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsRecentTitleView", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
+                removeFromRecentButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsRecentTitleView", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
 
                 var titleRemoveFromRecentPath = new Xamarin.Forms.Shapes.Path();
                 titleRemoveFromRecentPath.SetDynamicResource(VisualElement.StyleProperty, "BasePathStyle");
@@ -170,10 +170,10 @@ namespace Lorrorix.Themes
                 titleRemoveFromRecentPath.HeightRequest = 18;
                 titleRemoveFromRecentPath.WidthRequest = 18;
 
-                titleTextExtraStack.Children.Add(titleRemoveFromRecentPath);
-                titleTextStack.Children.Add(titleTextExtraStack);
+                removeFromRecentButton.Children.Add(titleRemoveFromRecentPath);
+                titleTextStack.Children.Add(removeFromRecentButton);
 
-                var titleTextFavStack = new Grid
+                var favouriteButton = new Grid
                 {
                     Padding = new Thickness(0, 8),
                     HorizontalOptions = LayoutOptions.End,
@@ -186,10 +186,10 @@ namespace Lorrorix.Themes
                         new RoundEffect(){ CornerRadius = 4}
                     }
                 };
-                titleTextFavStack.SetValue(XamEffects.TouchEffect.ColorProperty, (Color)Application.Current.Resources["TranslucidWhite3"]);
-                titleTextFavStack.SetBinding(XamEffects.Commands.TapProperty, new Binding("BindingContext.ToggleFavoriteCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
-                titleTextFavStack.SetBinding(XamEffects.Commands.TapParameterProperty, ".");
-                titleTextFavStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsRecentTitleView", converter: (IValueConverter)Application.Current.Resources["BooleanInverseConverter"], source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
+                favouriteButton.SetValue(XamEffects.TouchEffect.ColorProperty, (Color)Application.Current.Resources["TranslucidWhite3"]);
+                favouriteButton.SetBinding(XamEffects.Commands.TapProperty, new Binding("BindingContext.ToggleFavoriteCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
+                favouriteButton.SetBinding(XamEffects.Commands.TapParameterProperty, ".");
+                favouriteButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("BindingContext.IsRecentTitleView", converter: (IValueConverter)Application.Current.Resources["BooleanInverseConverter"], source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(CollectionView))));
 
                 var titleFavPath = new Xamarin.Forms.Shapes.Path();
                 titleFavPath.SetDynamicResource(VisualElement.StyleProperty, "BasePathStyle");
@@ -214,10 +214,10 @@ namespace Lorrorix.Themes
                 titleFavSelectPath.HeightRequest = 18;
                 titleFavSelectPath.WidthRequest = 18;
 
-                titleTextFavStack.Children.Add(titleFavPath);
-                titleTextFavStack.Children.Add(titleFavSelectPath);
+                favouriteButton.Children.Add(titleFavPath);
+                favouriteButton.Children.Add(titleFavSelectPath);
 
-                titleTextStack.Children.Add(titleTextFavStack);
+                titleTextStack.Children.Add(favouriteButton);
 
                 titleTextGrid.Children.Add(titleTextStack);
 

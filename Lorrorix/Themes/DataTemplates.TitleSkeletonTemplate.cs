@@ -4,7 +4,7 @@ using Xamarin.Forms;
 
 namespace Lorrorix.Themes {
 	public partial class DataTemplates : Xamarin.Forms.ResourceDictionary {
-		private sealed partial class fa : fb {
+		private sealed partial class TitleSkeletonTemplate : TemplateBase {
 			/// <summary>
 			/// Builds the loading placeholder card: a rounded panel holding one large image block
 			/// and a footer with two text lines beside a square button block.
@@ -80,11 +80,11 @@ namespace Lorrorix.Themes {
 			}
 		}
 
-		private partial class fb {
+		private partial class TemplateBase {
 			internal object[] parentValues;
 			internal DataTemplates root;
 
-			public fb() {
+			public TemplateBase() {
 			}
 		}
 	}

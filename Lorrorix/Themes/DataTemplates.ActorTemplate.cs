@@ -9,7 +9,7 @@ namespace Lorrorix.Themes
 {
     public partial class DataTemplates
     {
-        private sealed partial class ActorTemplate : fb
+        private sealed partial class ActorTemplate : TemplateBase
         {
             /// <summary>
             /// Builds one actor card: a tappable square photo above the name in bold.
