@@ -430,8 +430,7 @@ namespace Lorrorix
                     await Container.Resolve<INavigationService>().GoBackAsync();
                 }
 
-                var date = DateTime.Now;
-                Current.Properties["SleepDateTime"] = date.ToString("O");
+                Current.Properties["SleepDateTime"] = DateTime.Now.ToString("O");
                 //Unhook the connectivity event
                 Connectivity.ConnectivityChanged -= HandleConnectivityChanged;
             }

@@ -259,11 +259,11 @@ namespace Lorrorix.ViewModels
 
                 var favorites = await _cacheSecure.GetList<MovieFavouriteModel>("Favorites");
 
-                var f = favorites?.FirstOrDefault(p => p.Id == model.Id);
+                var favorite = favorites?.FirstOrDefault(p => p.Id == model.Id);
 
                 // A missing or null favourites list counts as "not a favourite", so the title is
                 // appended.
-                if (f is null)
+                if (favorite is null)
                 {
                     model.IsFavourite = true;
                     // The current endpoint is re-read from settings and stored with the favourite.
@@ -272,7 +272,7 @@ namespace Lorrorix.ViewModels
                 }
                 else
                 {
-                    if (favorites.Remove(f))
+                    if (favorites.Remove(favorite))
                     {
                         // The whole list is rewritten, because a single entry cannot be removed in
                         // place.

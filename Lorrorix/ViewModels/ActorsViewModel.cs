@@ -240,7 +240,7 @@ namespace Lorrorix.ViewModels
 
         private async Task GetDataAsync(int page = 0, bool showActorCounts = true, bool isLoadMore = false)
         {
-            string token = null;
+            string apiUrl = null;
 
             // A full reload already in progress wins; load-more calls bypass this so they
             // don't depend on IsLoading. It returns before the finally that clears IsLoading.
@@ -258,7 +258,7 @@ namespace Lorrorix.ViewModels
 
                 ShowCategorySelectionInstruction = false;
 
-                token = await _cacheSecure.GetSetting("Url");
+                apiUrl = await _cacheSecure.GetSetting("Url");
 
                 // With no category chosen, the first one returned by the service is adopted; an
                 // empty or null list shows the selection hint instead.
@@ -294,7 +294,7 @@ namespace Lorrorix.ViewModels
 
                 var data = new SwipeMMovieActorAllResponse();
 
-                data = await _swipeMService.GetActors(token, page, 50, App.SelectedCategory);
+                data = await _swipeMService.GetActors(apiUrl, page, 50, App.SelectedCategory);
 
                 // Cleared right after the fetch so the UI spinner stops before the list is
                 // rebuilt.
@@ -302,13 +302,13 @@ namespace Lorrorix.ViewModels
 
                 if (data?.Data != null)
                 {
-                    var temp = data.Data.Select(r => r.Name).ToList();
+                    var fetchedNames = data.Data.Select(r => r.Name).ToList();
                     var existingNames = Actors.Select(r => r.Name).ToList();
 
                     // If every name already shown appears in the new response, the response is
                     // treated as a duplicate and discarded; page 0 is therefore not reloaded when
                     // nothing changed.
-                    if (temp.Where(t => existingNames.Contains(t)).ToList().Count == existingNames.Count && existingNames.Count > 0)
+                    if (fetchedNames.Where(t => existingNames.Contains(t)).ToList().Count == existingNames.Count && existingNames.Count > 0)
                     {
                         return;
                     }
@@ -335,7 +335,7 @@ namespace Lorrorix.ViewModels
                     }
                 }
 
-                token = null;
+                apiUrl = null;
             }
             catch (Exception ex)
             {

@@ -14,7 +14,7 @@ namespace Lorrorix.ViewModels
         private string title = string.Empty;
         protected readonly INavigationService _navigation;
         protected readonly IEventAggregator _eventAggregator;
-        protected readonly ISwipeMService atr = null;
+        protected readonly ISwipeMService _swipeM = null;
         NavigationParameters _parameters;
         string _currChildViewName;
         #endregion
@@ -57,7 +57,7 @@ namespace Lorrorix.ViewModels
         {
             _navigation = navigation;
             _eventAggregator = eventAggregator;
-            atr = swipeMService;
+            _swipeM = swipeMService;
         }
         #endregion
 

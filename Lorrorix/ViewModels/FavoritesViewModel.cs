@@ -248,11 +248,11 @@ namespace Lorrorix.ViewModels
                     // Removals run before insertions so the remaining items line up with the cache
                     // order. With cache [C, A] and shown [A, B], B is removed first, leaving [A].
                     var currentIds = favorites.Select(p => p.Id).ToList();
-                    var picourrentIds = Movies.Select(m => m.Id).ToList().Where(e => !currentIds.Any(i => i == e)).ToList();
+                    var removedIds = Movies.Select(m => m.Id).ToList().Where(e => !currentIds.Any(i => i == e)).ToList();
 
-                    if (picourrentIds?.Count > 0)
+                    if (removedIds?.Count > 0)
                     {
-                        foreach (var id in picourrentIds)
+                        foreach (var id in removedIds)
                         {
                             var remove = Movies.First(f => f.Id == id);
                             Movies.Remove(remove);

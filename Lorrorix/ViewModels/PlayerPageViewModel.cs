@@ -725,7 +725,7 @@ namespace Lorrorix.ViewModels
                 }
 
                 var movieTitle = System.IO.Path.GetFileNameWithoutExtension(HttpUtility.UrlDecode(MovieUrl));
-                subtitlePath = await atr.GetSubtitle(App.SwipeBaseUrl, MovieDetail.Id, movieTitle, folder);
+                subtitlePath = await _swipeM.GetSubtitle(App.SwipeBaseUrl, MovieDetail.Id, movieTitle, folder);
                 if (string.IsNullOrWhiteSpace(subtitlePath))
                 {
                     if (!silentLoad)

@@ -220,24 +220,24 @@ namespace Lorrorix.ViewModels
                     {
                         if (!Movies.Any(f => f.Id == id))
                         {
-                            var transfer = recents.First(f => f.Id == id);
+                            var movie = recents.First(f => f.Id == id);
 
-                            // Get the Current index of that transfer
-                            var transferIndex = recents.IndexOf(transfer);
+                            // Get the Current index of that movie
+                            var index = recents.IndexOf(movie);
 
                             // recents is ordered newest first, so a title missing from Movies goes
                             // in at its cache index to keep the two in the same order. For
                             // example, with 4 titles shown, a new title at cache index 0 is
                             // inserted at the top and triggers the scroll; one at index 6 is
                             // appended.
-                            if (transferIndex >= Movies.Count)
+                            if (index >= Movies.Count)
                             {
-                                Movies.Add(transfer);
+                                Movies.Add(movie);
                             }
                             else
                             {
                                 shouldScroll = true;
-                                Movies.Insert(transferIndex, transfer);
+                                Movies.Insert(index, movie);
                             }
                         }
                         else

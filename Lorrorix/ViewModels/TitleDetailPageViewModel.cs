@@ -179,7 +179,7 @@ namespace Lorrorix.ViewModels
                 if (title is null || title.Movie is null)
                     return;
 
-                SwipeMMovieDetailResponse titleDetailsResponse = await atr.GetMovieDetailById(title.Movie?.Endpoint, title.Movie.Id);
+                SwipeMMovieDetailResponse titleDetailsResponse = await _swipeM.GetMovieDetailById(title.Movie?.Endpoint, title.Movie.Id);
                 if (titleDetailsResponse is null || titleDetailsResponse.Data is null)
                 {
                     return;
@@ -322,7 +322,7 @@ namespace Lorrorix.ViewModels
                 // response has no actors.
                 title.HasCast = true;
                 title.IsCastLoading = true;
-                SwipeMMovieActorResponse actorResponse = await atr.GetActorByMovieId(endpoint, title.Movie.Id);
+                SwipeMMovieActorResponse actorResponse = await _swipeM.GetActorByMovieId(endpoint, title.Movie.Id);
 
                 title.IsCastLoading = false;
                 if (actorResponse?.Data is null || actorResponse.Data is null || actorResponse.Data.Count is 0)

@@ -118,7 +118,7 @@ namespace Lorrorix.ViewModels
 
                 if (cachedResult == null || cachedResult.Data == null || cachedResult.Data.Count == 0)
                 {
-                    cachedResult = await atr.GetMakersOrCountries(App.SwipeBaseUrl);
+                    cachedResult = await _swipeM.GetMakersOrCountries(App.SwipeBaseUrl);
                     // The old entry is removed before the server result is written back, so the
                     // next visit reads this list instead of the empty one. The server result is
                     // stored even if it is empty, so later visits will keep asking the server.
@@ -151,7 +151,7 @@ namespace Lorrorix.ViewModels
 
                 if (cachedResult == null || cachedResult.Data == null || cachedResult.Data.Count == 0)
                 {
-                    cachedResult = await atr.GetGenres(App.SwipeBaseUrl);
+                    cachedResult = await _swipeM.GetGenres(App.SwipeBaseUrl);
                     await _cacheSecure.Invalidate("Genres");
                     await _cacheSecure.InsertObject("Genres", cachedResult);
                 }
