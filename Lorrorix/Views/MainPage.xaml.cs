@@ -115,7 +115,7 @@ namespace Lorrorix.Views
                     case BottomAction.SettingsView:
 
                         //  Return to Titles view when in view for a very first time
-                        _vm.SelectedTabIndex = 0;
+                        _vm.SelectedTabIndex = (int)BottomAction.TitlesView;
                         _vm.ActiveAction = BottomAction.TitlesView;
                         _vm.NavigateToInternalView(BottomAction.TitlesView.ToString());
 
