@@ -239,9 +239,9 @@ namespace Lorrorix.ViewModels
 							return;
 						});
 						NavigateToInternalView(childViewString, true, (NavigationParameters)parameters);
-						if (Enum.TryParse(childViewString, out BottomAction valid))
+						if (Enum.TryParse(childViewString, out BottomAction action))
 						{
-							ActiveAction = valid;
+							ActiveAction = action;
 						}
 					}
 
@@ -315,7 +315,7 @@ namespace Lorrorix.ViewModels
 		{
 			try
 			{
-				string nPopable = "^^";
+				string unstackedViews = "^^";
 				Parameters = parameters;
 				CurrChildViewName = pageName;
 
@@ -325,7 +325,7 @@ namespace Lorrorix.ViewModels
 					navStack.Remove(currentNav);
 				}
 
-				if (!ignoreNavStackInsert && !nPopable.Contains("^" + CurrChildViewName + "^"))
+				if (!ignoreNavStackInsert && !unstackedViews.Contains("^" + CurrChildViewName + "^"))
 				{
 					navStack.Add(new KeyValuePair<string, NavigationParameters>(CurrChildViewName, Parameters));
 				}
@@ -367,9 +367,9 @@ namespace Lorrorix.ViewModels
 						navStack.Remove(currentNav);
 					}
 
-					if (Enum.TryParse(e.PageName, out BottomAction valid))
+					if (Enum.TryParse(e.PageName, out BottomAction action))
 					{
-						SwitchView(valid);
+						SwitchView(action);
 						return;
 					}
 				}
@@ -383,10 +383,10 @@ namespace Lorrorix.ViewModels
 					else
 					{
 						bool ignoreStackInsertation = (Parameters != null && Parameters.ContainsKey("IgnoreStackInsertation")) || e.IgnoreStackInsertation;
-						if (Enum.TryParse(e.PageName, out BottomAction valid))
+						if (Enum.TryParse(e.PageName, out BottomAction action))
 						{
-							ActiveAction = valid;
-							SelectedTabIndex = (int)valid;
+							ActiveAction = action;
+							SelectedTabIndex = (int)action;
 
 							if (e.Parameters == null)
 							{

@@ -334,9 +334,9 @@ namespace Lorrorix.ViewModels
                 {
                     // Movie is a clone, so changes made while tracking progress do not reach the
                     // caller's object.
-                    MovieDataModel ogTitle = new MovieDataModel();
-                    movieData.Clone(ref ogTitle);
-                    Movie = ogTitle;
+                    MovieDataModel clonedMovie = new MovieDataModel();
+                    movieData.Clone(ref clonedMovie);
+                    Movie = clonedMovie;
                 }
 
                 if (parameters["MovieDetail"] is MovieDetailModel movieDetail)
@@ -413,7 +413,7 @@ namespace Lorrorix.ViewModels
                     return;
                 isDurationHandled = true;
 
-                string isSoundEnable = await _cacheSecure.GetSetting("EnableSound");
+                string soundSetting = await _cacheSecure.GetSetting("EnableSound");
 
                 if (MediaPlayer != null)
                 {
@@ -431,7 +431,7 @@ namespace Lorrorix.ViewModels
                         MediaPlayer.Time = 1000;
                     }
 
-                    MediaPlayer.Mute = !AppCommon.ToBoolean(isSoundEnable);
+                    MediaPlayer.Mute = !AppCommon.ToBoolean(soundSetting);
 
                     /// if sub is fetched already then add it
                     lock (subtitleLock)
@@ -470,9 +470,9 @@ namespace Lorrorix.ViewModels
                 {
                 });
             }
-            catch (Exception e1)
+            catch (Exception ex)
             {
-                App.LogError($"On Play Error Occurred: {e1.Message}", e1);
+                App.LogError($"On Play Error Occurred: {ex.Message}", ex);
             }
         }
 
@@ -485,8 +485,7 @@ namespace Lorrorix.ViewModels
         {
             try
             {
-                TimeSpan time = TimeSpan.FromMilliseconds(MediaPlayer?.Time ?? 0);
-                CurrentPosition = time;
+                CurrentPosition = TimeSpan.FromMilliseconds(MediaPlayer?.Time ?? 0);
                 // Counts one unit per timer tick, so TotalSpentTime equals seconds only if the
                 // timer fires once a second.
                 TotalSpentTime += 1;
@@ -574,23 +573,23 @@ namespace Lorrorix.ViewModels
 
                     IEnumerable<YoutubeExplode.Videos.Streams.MuxedStreamInfo> mergeableStreams = (await ytClient.Videos.Streams.GetManifestAsync(url)).GetMuxedStreams();
                     IOrderedEnumerable<YoutubeExplode.Videos.Streams.MuxedStreamInfo> orderedStreams = mergeableStreams.OrderByDescending(s => s.VideoQuality.MaxHeight);
-                    YoutubeExplode.Videos.Streams.IVideoStreamInfo actualcStreams = orderedStreams.FirstOrDefault();
+                    YoutubeExplode.Videos.Streams.IVideoStreamInfo chosenStream = orderedStreams.FirstOrDefault();
 
                     // The 720p cap applies only when more than one muxed stream exists. A single
                     // stream is used as is, even above 720p.
                     if (orderedStreams != null && orderedStreams.Count() > 1)
                     {
-                        if (actualcStreams.VideoQuality.MaxHeight > 720)
+                        if (chosenStream.VideoQuality.MaxHeight > 720)
                         {
                             // First() throws if no stream is at or below 720 pixels; the outer
                             // catch then logs it and the trailer does not play.
-                            actualcStreams = mergeableStreams.Where(s => s.VideoQuality.MaxHeight <= 720).OrderByDescending(s => s.VideoQuality.MaxHeight).First();
+                            chosenStream = mergeableStreams.Where(s => s.VideoQuality.MaxHeight <= 720).OrderByDescending(s => s.VideoQuality.MaxHeight).First();
                         }
                     }
 
                     /// set the player
                     MediaPlayer = new LibVLCS.MediaPlayer(App.Vlc);
-                    media = new LibVLCS.Media(App.Vlc, actualcStreams.Url, LibVLCS.FromType.FromLocation);
+                    media = new LibVLCS.Media(App.Vlc, chosenStream.Url, LibVLCS.FromType.FromLocation);
                     await media.Parse(LibVLCS.MediaParseOptions.ParseNetwork);
                 }
                 else
@@ -883,11 +882,11 @@ namespace Lorrorix.ViewModels
                 {
                     // Turns microseconds into seconds with two decimals, e.g. a delay of -1500000
                     // shows as "1.50", and a delay of exactly zero shows as a bare "0".
-                    string isSubtitleOffset = SubtitleDelay == 0 ? "0" : (Math.Abs(SubtitleDelay).ToDouble() / 1000000).ToString("F2");
+                    string subtitleOffset = SubtitleDelay == 0 ? "0" : (Math.Abs(SubtitleDelay).ToDouble() / 1000000).ToString("F2");
                     // The sign is shown inverted: a positive delay prints with "-" and a negative
                     // one with none, so -1500000 reads as "CC: 1.50sec" and 1000000 as "CC:
                     // -1.00sec".
-                    ShowToast($"CC: {(SubtitleDelay < 0 ? "" : "-")}{isSubtitleOffset}sec", ToastLengthType.Short);
+                    ShowToast($"CC: {(SubtitleDelay < 0 ? "" : "-")}{subtitleOffset}sec", ToastLengthType.Short);
                 }
             }
             catch (Exception ex)

@@ -161,7 +161,7 @@ namespace Lorrorix.ViewModels
         /// Event handler with async void, so every exception must be caught here; nothing awaits
         /// it.
         /// </summary>
-        private async void HandleBackNavigation(INavigationParameters obj)
+        private async void HandleBackNavigation(INavigationParameters parameters)
         {
             try
             {

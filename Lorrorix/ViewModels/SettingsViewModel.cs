@@ -391,9 +391,9 @@ namespace Lorrorix.ViewModels
                 // before navigation are not written to the cache.
                 PropertyChanged += SettingViewModel_PropertyChanged;
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex1.Message, ex1);
+                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
             }
             finally
             {
@@ -423,9 +423,9 @@ namespace Lorrorix.ViewModels
                 {
                 });
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex1.Message, ex1);
+                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
             }
         }
 
@@ -503,9 +503,9 @@ namespace Lorrorix.ViewModels
 
                 _apipService = App.Instance.Container.Resolve<IApipService>();
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex1.Message, ex1);
+                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
             }
         }
         /// <summary>
@@ -554,9 +554,9 @@ namespace Lorrorix.ViewModels
                 // to decide whether lists must be refreshed.
                 SetCurrentSwipeUrl();
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex1.Message, ex1);
+                App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
             }
         }
 
@@ -626,9 +626,9 @@ namespace Lorrorix.ViewModels
         /// <summary>
         /// Only one entry is editable at a time. Default entries can never be edited.
         /// </summary>
-        void InitiateEndpointEdit(ApiModel obj)
+        void InitiateEndpointEdit(ApiModel model)
         {
-            if (obj == null || obj.IsDefault)
+            if (model == null || model.IsDefault)
             {
                 return;
             }
@@ -638,17 +638,17 @@ namespace Lorrorix.ViewModels
                 item.IsInEditMode = false;
             }
 
-            obj.IsInEditMode = true;
+            model.IsInEditMode = true;
         }
 
-        async void SaveEndpointEdit(ApiModel obj)
+        async void SaveEndpointEdit(ApiModel model)
         {
-            if (obj == null || obj.IsDefault)
+            if (model == null || model.IsDefault)
             {
                 return;
             }
 
-            obj.IsInEditMode = false;
+            model.IsInEditMode = false;
             // If at most one non-default entry is selected, the saved entry becomes the only
             // selected one. This way, editing a URL also makes it the active source.
             if (Urls.Count(u => u.IsSelected && !u.IsDefault) <= 1)
@@ -658,19 +658,19 @@ namespace Lorrorix.ViewModels
                     apiModel.IsSelected = false;
                 }
 
-                SelectedUrl = obj;
+                SelectedUrl = model;
             }
 
-            if (obj.IsSelected)
+            if (model.IsSelected)
             {
                 // Both sides are trimmed and compared case-insensitively. An unknown URL gives a
                 // null base URL.
-                string url = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(obj.Data) && obj.Data.Trim().Equals(p.MainUrl?.Trim(), StringComparison.OrdinalIgnoreCase))?.AllowedUrl?.Trim('/');
+                string url = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(model.Data) && model.Data.Trim().Equals(p.MainUrl?.Trim(), StringComparison.OrdinalIgnoreCase))?.AllowedUrl?.Trim('/');
 
                 App.SwipeBaseUrl = url;
                 // Refresh is flagged only when the edited URL differs from the baseline taken on
                 // entry.
-                setRefreshFlag = !string.Equals(currentSelectedUrl, obj.Data?.Trim(), StringComparison.OrdinalIgnoreCase);
+                setRefreshFlag = !string.Equals(currentSelectedUrl, model.Data?.Trim(), StringComparison.OrdinalIgnoreCase);
                 await _cacheSecure.SaveSetting("Url", url);
             }
 
@@ -706,18 +706,18 @@ namespace Lorrorix.ViewModels
             _doRefresh = true;
         }
         
-        async void DeleteEndpointUrl(ApiModel t)
+        async void DeleteEndpointUrl(ApiModel model)
         {
             // The last remaining entry cannot be deleted, so the list never becomes empty.
-            if (t == null || Urls.Count == 1)
+            if (model == null || Urls.Count == 1)
             {
                 return;
             }
 
-            Urls.Remove(t);
+            Urls.Remove(model);
             // Deleting the active source moves the selection, the base URL and the refresh flag to
             // the first non-default entry. If there is none, the default catalog is used.
-            if (t.IsSelected)
+            if (model.IsSelected)
             {
                 SelectedUrl = Urls.FirstOrDefault(u => !u.IsDefault);
                 App.SwipeBaseUrl = App.UrlAppSettings.FirstOrDefault(p => !string.IsNullOrWhiteSpace(SelectedUrl?.Data) && SelectedUrl.Data.Trim().Equals(p.MainUrl?.Trim(), StringComparison.OrdinalIgnoreCase))?.AllowedUrl?.Trim('/');
@@ -807,13 +807,10 @@ namespace Lorrorix.ViewModels
             try
             {
                 IsLoading = true;
-                _ = AccInfo;
-                var acc = await _apipService?.GetProfile();
-                AccInfo = acc;
+                AccInfo = await _apipService?.GetProfile();
                 base.RaisePropertyChanged(nameof(AccInfo));
 
                 IsLoggedIn = AccInfo != null;
-                _ = IsLoggedIn;
             }
             catch
             {

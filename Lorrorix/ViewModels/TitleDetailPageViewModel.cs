@@ -120,11 +120,7 @@ namespace Lorrorix.ViewModels
                     this.language = CountryToLanguageConverter.Convert(this.language.ToLower());
                     _eventAggregator.GetEvent<ShowDetailBannerAdEvent>()?.Publish();
 
-                    MovieDataModel movie = null;
-
-                    MovieDataModel m = parameters["MovieData"] as MovieDataModel;
-                    if (m is not null)
-                        movie = m;
+                    MovieDataModel movie = parameters["MovieData"] as MovieDataModel;
 
                     if (movie is null)
                         return;
@@ -141,9 +137,9 @@ namespace Lorrorix.ViewModels
                     await GetData(model);
                     PrepareSideTitles();
                 }
-                catch (Exception exc1)
+                catch (Exception exc)
                 {
-                    App.LogError($"{MethodBase.GetCurrentMethod().Name}: {exc1.Message}", exc1);
+                    App.LogError($"{MethodBase.GetCurrentMethod().Name}: {exc.Message}", exc);
                 }
             }
             finally
@@ -336,7 +332,7 @@ namespace Lorrorix.ViewModels
                     title.AllActors = actorResponse.Data;
                     // Only the first 6 actors are shown inline. The full list is kept in AllActors
                     // for the actors page.
-                    foreach (var actor in actorResponse.Data.Take(6))
+                    foreach (var actor in actorResponse.Data.Take(TitleConstant.DETAIL_MAX_ACTORS))
                     {
                         title.Actors.Add(actor);
                     }

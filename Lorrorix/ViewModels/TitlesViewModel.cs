@@ -277,19 +277,19 @@ namespace Lorrorix.ViewModels {
             base.OnNavigatedFrom(parameters);
         }
 
-        private async void HandleBackNavigation(INavigationParameters obj) {
+        private async void HandleBackNavigation(INavigationParameters parameters) {
             try {
                 App.CurrentMovies = Movies.Where(m => !m.IsAd).ToList();
                 
                 // Filter results take priority over an actor selection when both keys are present.
                 // A null criteria leaves the current list unchanged.
-                if (obj != null && obj.TryGetValue("SelectedFilters", out TitleSearchModel criteria)) {
+                if (parameters != null && parameters.TryGetValue("SelectedFilters", out TitleSearchModel criteria)) {
                     if (criteria != null) {
                         appliedCriteria = criteria;
                         ShowActorAvatar = appliedCriteria.HasPersonId;
                         await GetDataAsync(page: 1, refreshCurrentCategory: false, showTitleCounts: true);
                     }
-                } else if (obj != null && obj.TryGetValue("Actor", out ActorModel actor)) {
+                } else if (parameters != null && parameters.TryGetValue("Actor", out ActorModel actor)) {
                     criteria = new TitleSearchModel() { PersonId = actor.PersonId };
                     SelectedActor = actor;
                     appliedCriteria = criteria;
@@ -335,12 +335,12 @@ namespace Lorrorix.ViewModels {
                 // The flag is flipped at once for immediate UI feedback, then set explicitly from
                 // the cache state below.
                 model.IsFavourite = !model.IsFavourite;
-                var movies = await (_cacheSecure).GetList<MovieFavouriteModel>("Favorites");
+                var movies = await _cacheSecure.GetList<MovieFavouriteModel>("Favorites");
                 var movie = movies?.FirstOrDefault(p => p.Id == model.Id);
                 // Not in the cache means this tap adds a favourite, stored with the current base
                 // URL as its endpoint.
                 if (movie == null) {
-                    model.IsFavourite = (true);
+                    model.IsFavourite = true;
                     App.SwipeBaseUrl = await _cacheSecure.GetSetting("Url");
                     model.Endpoint = App.SwipeBaseUrl;
                     await _cacheSecure.AppendList("Favorites", new MovieFavouriteModel {
@@ -356,7 +356,7 @@ namespace Lorrorix.ViewModels {
                         await _cacheSecure.Invalidate("Favorites");
                         await _cacheSecure.InsertObject("Favorites", movies);
                     }
-                    model.IsFavourite = (false);
+                    model.IsFavourite = false;
                 }
             } catch (Exception ex) {
                 App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
@@ -415,9 +415,9 @@ namespace Lorrorix.ViewModels {
                 // 100 loaded titles gives ceil(100 / 50) + 1 = page 3, and 120 titles gives
                 // ceil(2.4) + 1 = page 4. The "< 50" branch cannot be reached here, because the
                 // method has already returned for fewer than 50 items.
-                var currentCount = Movies.Count < 50 ? (1) : (Math.Ceiling(Movies.Where(m => !m.IsAd).Count().ToDouble() / 50) + 1);
+                var nextPage = Movies.Count < 50 ? 1 : Math.Ceiling(Movies.Where(m => !m.IsAd).Count().ToDouble() / 50) + 1;
                 IsLoadingMoreTitles = true;
-                await GetDataAsync(page: currentCount.ToInt32(), refreshCurrentCategory: false, showTitleCounts: false, isLoadMore: true);
+                await GetDataAsync(page: nextPage.ToInt32(), refreshCurrentCategory: false, showTitleCounts: false, isLoadMore: true);
             } catch (Exception ex) {
                 App.LogError(MethodBase.GetCurrentMethod().Name + ": " + ex.Message, ex);
             } finally {
@@ -482,8 +482,8 @@ namespace Lorrorix.ViewModels {
                 }
 
 
-                var movies = await _cacheSecure.GetList<MovieFavouriteModel>("Favorites");
-                var ids = movies.Select(p => p.Id).ToList();
+                var favorites = await _cacheSecure.GetList<MovieFavouriteModel>("Favorites");
+                var ids = favorites.Select(p => p.Id).ToList();
 
                 // Newest first within each fetched page only. Items from earlier pages are not
                 // re-sorted.
